@@ -1,0 +1,28 @@
+using UnityEngine;
+using System.Runtime.CompilerServices;
+
+class LogUtil
+{
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static void Log(object message, UnityEngine.Object context = null)
+	{
+		bool isDebug = ZalraVikEngine.ISDEBUG;
+		if (false == isDebug)
+		{
+			return;
+		}
+		Debug.Log(message, context);
+	}
+
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static void LogError(object message, UnityEngine.Object context = null)
+	{
+		bool isDebug = ZalraVikEngine.ISDEBUG;
+		if (false == isDebug)
+		{
+			return;
+		}
+		Debug.LogError(message, context);
+	}
+}

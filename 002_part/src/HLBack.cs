@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HLBack : MonoBehaviour
+{
+	private void Start()
+	{
+		// The click is handed to HLButtonManage.BackButtonClick, and the listener is added once at
+		// Start.
+		base.transform.GetComponent<Button>().onClick.AddListener(delegate
+		{
+			HLButtonManage.BackButtonClick();
+		});
+	}
+}
