@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZalraVik;
 
 /// <summary>
 /// Shared static settings. ARUIManage resets showRay and isUseCloud at Start and reads them every

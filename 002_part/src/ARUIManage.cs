@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Text;
-using ZalraVik;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class ARUIManage : MonoBehaviour
@@ -21,7 +19,7 @@ public class ARUIManage : MonoBehaviour
 
 	public GameObject ray;
 
-	private ZalraVikEngineMonoBehaviour zalraVikEngineMonoBehaviour;
+	private ZalraVikEngine zalraVikEngineMonoBehaviour;
 
 	private string destination;
 
@@ -48,7 +46,7 @@ public class ARUIManage : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		this.zalraVikEngineMonoBehaviour = this.ZalraVikCamera.transform.GetComponent<ZalraVikEngineMonoBehaviour>();
+		this.zalraVikEngineMonoBehaviour = this.ZalraVikCamera.transform.GetComponent<ZalraVikEngine>();
 		ARDatas.isUseCloud = true;
 		ARDatas.showRay = true;
 		this.ARSceneButtonManage();
@@ -76,15 +74,15 @@ public class ARUIManage : MonoBehaviour
 			// alternate.
 			if (this.switchD)
 			{
-				this.deviceDirection = ZalraVikEngine.DeviceDirection.Back;
+				this.deviceDirection = ZalraVikEngine.DeviceDirection.CAMERA_BACK;
 			}
 			else
 			{
-				this.deviceDirection = ZalraVikEngine.DeviceDirection.Front;
+				this.deviceDirection = ZalraVikEngine.DeviceDirection.CAMERA_FRONT;
 			}
 			this.switchD = !this.switchD;
-			this.ZalraVikCamera.GetComponent<ZalraVikEngineMonoBehaviour>().resetCameraDirection(this.deviceDirection);
-			Debug.Log("前后摄像头:" + this.ZalraVikCamera.GetComponent<ZalraVikEngineMonoBehaviour>().CameraDirection);
+			this.ZalraVikCamera.GetComponent<ZalraVikEngine>().resetCameraDirection(this.deviceDirection);
+			Debug.Log("前后摄像头:" + this.ZalraVikCamera.GetComponent<ZalraVikEngine>().CameraDirection);
 		});
 		this.resetButton.GetComponent<Button>().onClick.AddListener(delegate
 		{

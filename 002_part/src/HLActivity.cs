@@ -1,5 +1,3 @@
-using ZalraVik;
-using MovementEffects;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace ZALRAVIK.SDK.Util
 {
