@@ -7,12 +7,20 @@ using System.Runtime.CompilerServices;
 /// </summary>
 public abstract class BaseVideoPlayer
 {
+	public enum VIDEO_PLAYER_TYPE { BUILDIN = 0, NETWORK, ANDROID_ASSETS }
+
 	protected Texture2D m_movieTexture;
 	protected bool m_loop = false;
 	/// <summary>
 	/// Named m_gameObject but typed as VideoPlayer.
 	/// </summary>
 	protected VideoPlayer m_gameObject;
+
+	[MethodImplAttribute(MethodImplOptions.NoInlining)]
+	protected BaseVideoPlayer(VideoPlayer item)
+	{
+		m_gameObject = item;
+	}
 
 	abstract public int Play();
 	abstract public int Stop();

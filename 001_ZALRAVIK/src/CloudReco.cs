@@ -17,6 +17,11 @@ public class CloudReco
 	public int count=0;
 	public enum CLOUD_STATE{STATE_NULL, STATE_PROCESS, STATE_SCUESS, STATE_FAILD};
 	public CLOUD_STATE state= CLOUD_STATE.STATE_NULL;
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+public CloudReco(ZalraVikEngine engine){
+		this.engine = engine;
+	}
 	
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public void update(Texture2D cameraColorCloud){

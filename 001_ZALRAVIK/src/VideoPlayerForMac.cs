@@ -124,6 +124,12 @@ public class VideoPlayerForMac : BaseVideoPlayer
 	private Texture2D texture;
 	private IntPtr nativePtr;
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public VideoPlayerForMac (VideoPlayer item) : base(item)
+	{
+		nativePtr = video_texture_init ();
+	}
+
 	private string path;
 	public string Path { 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -46,6 +46,11 @@ public class VideoPlayerForiOS : BaseVideoPlayer
     [DllImport(LibraryName)]
     static extern void video_texture_set_loop(IntPtr ptr, bool loop);
 
+    public VideoPlayerForiOS(VideoPlayer item) : base(item)
+    {
+        nativePtr = video_texture_init();
+    }
+
     static VideoPlayerForiOS()
     {
         playerCount = 0;

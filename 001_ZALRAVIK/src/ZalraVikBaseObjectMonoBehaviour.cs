@@ -67,6 +67,24 @@ public class ZalraVikBaseObjectMonoBehaviour : MonoBehaviour
 		}
     }
 
+    //! Shows the content when its target is found.
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    void OnTargetFound(string targetName)
+    {
+        for (int i = 0; i < transform.childCount; i++) {
+            transform.GetChild(i).gameObject.SetActive(true);
+        }
+    }
+
+    //! Hides the content once its target is lost.
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    void OnTargetLost(string targetName)
+    {
+        for (int i = 0; i < transform.childCount; i++) {
+            transform.GetChild(i).gameObject.SetActive(false);
+        }
+    }
+
 	/*! This is called late update. Logic to maintain the object tracking.
 	 * As soon as is tracking, or tracked the object is shown, if lost and then call the hidden event.
 	 */

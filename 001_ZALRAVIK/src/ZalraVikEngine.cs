@@ -323,6 +323,9 @@ public partial class ZalraVikEngine : MonoBehaviour
             return;
         }
 
+        // Recognition is on once AR has started; stop/pause/resumeRecognition switch it later.
+        startRecognition();
+
         Oauth.setAppKey(AppKey.Trim());
         Oauth.setAppSecret(Secret.Trim());
 

@@ -75,7 +75,7 @@ public class ZalraVikUtils
 		});
 
         // The request is queued here and its callback runs when the queue completes it.
-        Single<Queue>.instance().Add((Entry) request, false);
+        Single<Ripple.Operation.Queue>.instance().Add((Entry) request, false);
 	}
 
 	/// <summary>
@@ -109,7 +109,7 @@ public class ZalraVikUtils
 				LogUtil.Log(string.Concat((object) "uploadCrashLog: ", (object) request1.error));
 		});
 
-		Single<Queue>.instance().Add((Entry) request, false);
+		Single<Ripple.Operation.Queue>.instance().Add((Entry) request, false);
 	}
 
 	/// <summary>

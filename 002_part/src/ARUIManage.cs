@@ -39,7 +39,7 @@ public class ARUIManage : MonoBehaviour
 
 	private bool switchD = true;
 
-	private string screenShotURL = "http://203.0.113.25:8081/service/app/userShow/saveUserShow.do";
+	public string screenShotURL = "http://203.0.113.25:8081/service/app/userShow/saveUserShow.do";
 
 	/// <summary>
 	/// Both flags are set before Update first runs, so the ray and cloud recognition start enabled.

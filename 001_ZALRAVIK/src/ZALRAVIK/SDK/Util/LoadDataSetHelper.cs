@@ -68,6 +68,8 @@ namespace ZALRAVIK.SDK.Util
                 m_dataSet.Clear();
             }
 
+            // The folder the targets load from (see ZalraVikTarget.Load).
+            m_dataSetPath = Application.streamingAssetsPath + "/ZalraVik";
             var strXmlList = GetXmlList(m_dataSetPath);
             // The placeholder entry is added first and always exists, so DataSet is never empty
             // after a load even when no XML files are found.
