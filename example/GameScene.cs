@@ -10,12 +10,14 @@ public static partial class Scenes
 
     static void GameScene()
     {
+        // The Canvas is the first root object, so at quit its panels turn off while the rest still exists.
+        GameObject canvas = Obj("Canvas", (Transform)null, typeof(RectTransform));
         ArCamera(out GameObject camera, typeof(Camera));
 
-        // Managers first: their Awake fills the tables and registers HLGameDatas.BGM/game.
+        // Managers before the panels: their Awake fills the tables and registers HLGameDatas.BGM/game.
         Obj("AudioManage", (Transform)null, typeof(HLAudioManage));
         Obj("ImageManage", (Transform)null, typeof(HLImageManage));
-        Obj("BGM", (Transform)null, typeof(AudioSource), typeof(HLBGM));
+        Obj("BGM", (Transform)null, typeof(AudioSource), typeof(HLBGM)).GetComponent<AudioSource>().loop = true;
         Obj("GameAudio", (Transform)null, typeof(RectTransform), typeof(AudioSource), typeof(HLSetScreen)); // moves itself under Canvas
         Obj("Gesture", (Transform)null, typeof(EasyGesture), typeof(Lean.LeanTouch));
 
@@ -25,8 +27,6 @@ public static partial class Scenes
         GameObject hello = Inactive(Part(model, "hello", "pHello", 0));
         GameObject bianshen = Inactive(Part(model, "bianshen", "pBS", 0));
         foreach (var m in Motions) Inactive(Part(model, m.name, "p" + m.name, m.length));
-
-        GameObject canvas = Obj("Canvas", (Transform)null, typeof(RectTransform));
 
         GameObject home = Obj("Home", canvas, typeof(RectTransform), typeof(HLRelation));
         GameObject select = Inactive(Obj("Select", canvas, typeof(RectTransform), typeof(HLRelation)));

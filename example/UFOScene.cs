@@ -24,7 +24,9 @@ public static partial class Scenes
         // The game: moves itself under ZalraVikCamera; saucers fly under Enemy, bullets leave
         // from Player/launcher_head's first child.
         GameObject game = Obj("UFOGame", (Transform)null, typeof(AudioSource));
-        game.GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("shot")  // example/Resources/shot.wav;
+        AudioSource shot = game.GetComponent<AudioSource>();
+        shot.clip = Resources.Load<AudioClip>("shot"); // example/Resources/shot.wav
+        shot.playOnAwake = false;
         Obj("Muzzle", Obj("launcher_head", Obj("Player", game), typeof(MeshFilter), typeof(MeshRenderer)));
         GameObject enemies = Obj("Enemy", game);
         UFOGameManage manage = game.AddComponent<UFOGameManage>();

@@ -164,15 +164,25 @@ namespace UnityEngine
             files.Add((fieldName, contents, fileName, mimeType));
         public Dictionary<string, string> headers => new Dictionary<string, string>();
 
+        // multipart/form-data, written the plain way Unity does (unquoted boundary, quoted names).
         internal HttpContent ToContent()
         {
-            var content = new MultipartFormDataContent();
-            foreach (var f in fields) content.Add(new StringContent(f.value, Encoding.UTF8), f.name);
+            string boundary = "UnityFormBoundary" + Guid.NewGuid().ToString("N");
+            var content = new MultipartContent("form-data", boundary);
+            content.Headers.Remove("Content-Type");
+            content.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=" + boundary);
+            void Part(HttpContent part, string disposition) { part.Headers.TryAddWithoutValidation("Content-Disposition", disposition); content.Add(part); }
+            foreach (var f in fields)
+            {
+                var part = new ByteArrayContent(Encoding.UTF8.GetBytes(f.value));
+                part.Headers.TryAddWithoutValidation("Content-Type", "text/plain; charset=utf-8");
+                Part(part, "form-data; name=\"" + f.name + "\"");
+            }
             foreach (var f in files)
             {
                 var part = new ByteArrayContent(f.data ?? new byte[0]);
-                part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(f.mimeType ?? "application/octet-stream");
-                content.Add(part, f.name, f.fileName ?? "file.dat");
+                part.Headers.TryAddWithoutValidation("Content-Type", f.mimeType ?? "application/octet-stream");
+                Part(part, "form-data; name=\"" + f.name + "\"; filename=\"" + (f.fileName ?? "file.dat") + "\"");
             }
             return content;
         }

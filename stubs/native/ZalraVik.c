@@ -11,6 +11,8 @@
 
 #define CAM_W 640
 #define CAM_H 480
+#define TARGET_W 200.0f
+#define TARGET_H 150.0f
 #define MAX_TARGETS 64
 #define MAX_SEEN 32
 #define NAME_LEN 256
@@ -193,23 +195,26 @@ int zalravikRemoveTarget(int targetID)
     return 1;
 }
 
-/* A fixed pose: the target facing the camera, 400 units in front of it (right-handed, -z ahead). */
+/* A fixed pose: the 200x150 target facing the camera 400 units ahead (right-handed, -z ahead), its
+ * origin at the lower left corner so that its centre is on the optical axis. */
 int zalravikGetTargetTransformation(int targetID, float *m)
 {
     if (!running || !validTarget(targetID) || !isSeen(targetID)) return 0;
     memset(m, 0, 16 * sizeof(float));
     m[0] = m[5] = m[10] = m[15] = 1.0f;
+    m[12] = -TARGET_W / 2;
+    m[13] = -TARGET_H / 2;
     m[14] = -400.0f;
     return 1;
 }
 
-/* A 200x150 target of 640x480 pixels. */
+/* The target is TARGET_W x TARGET_H, its image 640x480 pixels. */
 int zalravikGetTargetPatternInfo(int targetID, float *matrix, float *width, float *height, int *imageSizeX, int *imageSizeY)
 {
     if (!validTarget(targetID)) return 0;
     if (matrix) { memset(matrix, 0, 16 * sizeof(float)); matrix[0] = matrix[5] = matrix[10] = matrix[15] = 1.0f; }
-    *width = 200.0f;
-    *height = 150.0f;
+    *width = TARGET_W;
+    *height = TARGET_H;
     *imageSizeX = CAM_W;
     *imageSizeY = CAM_H;
     return 1;
