@@ -11,8 +11,8 @@ public static partial class Scenes
     static void GameScene()
     {
         // The Canvas is the first root object, so at quit its panels turn off while the rest still exists.
-        GameObject canvas = Obj("Canvas", (Transform)null, typeof(RectTransform));
-        ArCamera(out GameObject camera, typeof(Camera));
+        GameObject canvas = CanvasRoot();
+        ArCamera(typeof(Camera));
 
         // Managers before the panels: their Awake fills the tables and registers HLGameDatas.BGM/game.
         Obj("AudioManage", (Transform)null, typeof(HLAudioManage));
@@ -28,10 +28,10 @@ public static partial class Scenes
         GameObject bianshen = Inactive(Part(model, "bianshen", "pBS", 0));
         foreach (var m in Motions) Inactive(Part(model, m.name, "p" + m.name, m.length));
 
-        GameObject home = Obj("Home", canvas, typeof(RectTransform), typeof(HLRelation));
-        GameObject select = Inactive(Obj("Select", canvas, typeof(RectTransform), typeof(HLRelation)));
-        GameObject activity = Inactive(Obj("Activity", canvas, typeof(RectTransform), typeof(AudioSource), typeof(HLRelation)));
-        GameObject answer = Inactive(Obj("Answer", canvas, typeof(RectTransform), typeof(AudioSource), typeof(HLRelation)));
+        GameObject home = Obj("Home", canvas, typeof(HLRelation));
+        GameObject select = Inactive(Obj("Select", canvas, typeof(HLRelation)));
+        GameObject activity = Inactive(Obj("Activity", canvas, typeof(AudioSource), typeof(HLRelation)));
+        GameObject answer = Inactive(Obj("Answer", canvas, typeof(AudioSource), typeof(HLRelation)));
         GameObject back = Btn("Back", canvas, typeof(HLBack));
         GameObject exit = Btn("Exit", canvas, typeof(HLExit));
         Btn("Logo", canvas, typeof(HLLogoButton));
@@ -53,8 +53,8 @@ public static partial class Scenes
         // Select: the grid of motions, built by HLSelect from the AMI item template
         // (item button four levels below the panel: Select/View/Grid/<item>/Button).
         GameObject title = Obj("Title", select, typeof(Image));
-        GameObject grid = Obj("Grid", Obj("View", select, typeof(RectTransform)), typeof(RectTransform));
-        GameObject ami = Inactive(Obj("AMI", select, typeof(RectTransform)));
+        GameObject grid = Obj("Grid", Obj("View", select));
+        GameObject ami = Inactive(Obj("AMI", select));
         GameObject picture = Obj("Image", ami, typeof(Image));
         Obj("Image", picture, typeof(Image));
         GameObject itemButton = Btn("Button", ami, typeof(HLSelectItemButton));
@@ -73,17 +73,17 @@ public static partial class Scenes
         act.model = model; act.rePlay = replay; act.title = acTitle; act.flower = acFlower;
 
         // Answer: three questions (picture button + right/wrong mark) and Account with Success.
-        GameObject qGrid = Obj("Grid", answer, typeof(RectTransform));
+        GameObject qGrid = Obj("Grid", answer);
         for (int i = 1; i <= 3; i++)
         {
-            GameObject q = Obj("Question" + i, qGrid, typeof(RectTransform));
+            GameObject q = Obj("Question" + i, qGrid);
             GameObject pic = Btn("Picture", q);
             Obj("Image", pic, typeof(Image));
             HLQuestion hq = q.AddComponent<HLQuestion>();
             hq.Picture = pic;
             hq.trueFalse = Obj("TrueFalse", q, typeof(Image));
         }
-        GameObject account = Inactive(Obj("Account", answer, typeof(RectTransform)));
+        GameObject account = Inactive(Obj("Account", answer));
         GameObject success = Inactive(Obj("Success", account, typeof(Image), typeof(AudioSource)));
         Sound(success, "JALMENO/Audio/PB/pSuccess");
         account.AddComponent<HLAcount>().sb = Btn("OK", success);

@@ -15,7 +15,18 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        string scene = Setup(args);
+        if (scene == null) return 2;
+        Host.RunConsole(Console.In, scene);
+        return 0;
+    }
+
+    // Everything but the console: the tests start the program through this too. Gives the first
+    // scene, or null when the options are wrong.
+    public static string Setup(params string[] args)
+    {
         string platform = "Android", scene = "LoadScene", data = "data";
+        AppKey = Secret = ""; Server = LaunchParameter = null;
         for (int i = 0; i < args.Length; i++)
         {
             string a = args[i];
@@ -29,14 +40,14 @@ public static class Program
                 case "--appkey": AppKey = args[++i]; break;
                 case "--secret": Secret = args[++i]; break;
                 default:
-                    if (a.StartsWith("--")) { Console.Error.WriteLine("unknown or incomplete option " + a); return 2; }
+                    if (a.StartsWith("--")) { Console.Error.WriteLine("unknown or incomplete option " + a); return null; }
                     LaunchParameter = a; break;
             }
         }
         if (!Enum.TryParse(platform, true, out RuntimePlatform p))
         {
             Console.Error.WriteLine("unknown platform " + platform + " (e.g. Android, IPhonePlayer, WindowsEditor, OSXEditor)");
-            return 2;
+            return null;
         }
 
         string root = ProjectRoot();
@@ -59,8 +70,7 @@ public static class Program
         Host.Commands["see"] = name => zalravikStubSetSeen(name, 1);
         Host.Commands["lose"] = name => zalravikStubSetSeen(name, 0);
         Scenes.Register();
-        Host.RunConsole(Console.In, scene);
-        return 0;
+        return scene;
     }
 
     // The tracking stand-in's extra export (stubs/native/ZalraVik.c): which target the camera sees.

@@ -1,7 +1,6 @@
 // The scenes the scripts load by name, built in code as the Unity editor would have saved them:
 // objects, names, hierarchy, components and the field values the scripts look up.
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,9 +17,11 @@ public static partial class Scenes
 
     // ---- helpers ----
 
+    // An object under parent with those components; under a UI object it is a UI object too (RectTransform).
     public static GameObject Obj(string name, Transform parent, params Type[] components)
     {
         var go = new GameObject(name);
+        if (parent is RectTransform) go.AddComponent<RectTransform>();
         if (parent != null) go.transform.SetParent(parent, false);
         foreach (Type t in components) go.AddComponent(t);
         return go;
@@ -39,21 +40,15 @@ public static partial class Scenes
         return b;
     }
 
+    static GameObject CanvasRoot() => Obj("Canvas", (Transform)null, typeof(RectTransform), typeof(Canvas));
+
     static GameObject Inactive(GameObject go) { go.SetActive(false); return go; }
 
-    // A private serialized field, set as the editor would.
-    static void Set(object target, string field, object value)
-    {
-        FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f == null) throw new MissingFieldException(target.GetType().Name, field);
-        f.SetValue(target, value);
-    }
-
     // The AR camera rig: "ZalraVikCamera" with its child "camera" (Camera, ZalraVikCamera).
-    static GameObject ArCamera(out GameObject camera, params Type[] components)
+    static GameObject ArCamera(params Type[] components)
     {
         GameObject rig = Obj("ZalraVikCamera", (Transform)null, components);
-        camera = Obj("camera", rig, typeof(Camera), typeof(ZalraVikCamera));
+        Obj("camera", rig, typeof(Camera), typeof(ZalraVikCamera));
         return rig;
     }
 
@@ -61,8 +56,8 @@ public static partial class Scenes
 
     static void LoadScene()
     {
-        GameObject canvas = Obj("Canvas", (Transform)null, typeof(RectTransform));
-        GameObject progress = Obj("Progress", canvas, typeof(RectTransform), typeof(Text));
+        GameObject canvas = CanvasRoot();
+        GameObject progress = Obj("Progress", canvas, typeof(Text));
         canvas.AddComponent<BraroTo>().progress = progress.GetComponent<Text>();
     }
 
@@ -72,7 +67,7 @@ public static partial class Scenes
 
     static void ARScene()
     {
-        GameObject rig = ArCamera(out GameObject camera, typeof(ZalraVikEngine), typeof(ZalraVikTargetManager));
+        GameObject rig = ArCamera(typeof(ZalraVikEngine), typeof(ZalraVikTargetManager));
         ZalraVikEngine engine = rig.GetComponent<ZalraVikEngine>();
         engine.cameraParam = "camera_para";
         engine.AppKey = Program.AppKey;
@@ -87,10 +82,10 @@ public static partial class Scenes
         t.NFTPixelHeight = 800;
         Obj("Model", target, typeof(MeshFilter), typeof(MeshRenderer));
 
-        GameObject canvas = Obj("Canvas", (Transform)null, typeof(RectTransform));
-        GameObject ray = Obj("Ray", canvas, typeof(RectTransform), typeof(Image), typeof(RayMoving));
+        GameObject canvas = CanvasRoot();
+        GameObject ray = Obj("Ray", canvas, typeof(Image), typeof(RayMoving));
         GameObject exit = Btn("Exit", canvas);
-        GameObject tools = Obj("Tools", canvas, typeof(RectTransform));
+        GameObject tools = Obj("Tools", canvas);
         GameObject takePhoto = Btn("TakePhoto", tools);
         GameObject album = Btn("PhotoAlbum", tools);
         GameObject photograph = Btn("Photograph", tools);

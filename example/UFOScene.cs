@@ -7,7 +7,7 @@ public static partial class Scenes
     static void UFOScene()
     {
         // UFOGameManage reads the Camera of ZalraVikCamera and of its first child "camera".
-        GameObject rig = ArCamera(out GameObject camera, typeof(Camera));
+        GameObject rig = ArCamera(typeof(Camera));
         Obj("GameData", (Transform)null, typeof(UFOGameData));
 
         // What a prefab is in Unity: templates under an inactive holder; their copies are active.
@@ -36,8 +36,8 @@ public static partial class Scenes
         manage.par = particle;
         manage.ZalraVikCamera = rig;
 
-        GameObject canvas = Obj("Canvas", (Transform)null, typeof(RectTransform));
-        GameObject status = Obj("Status", canvas, typeof(RectTransform), typeof(Text), typeof(Button));
+        GameObject canvas = CanvasRoot();
+        GameObject status = Obj("Status", canvas, typeof(Text), typeof(Button));
         status.AddComponent<UFOInformation>().EnemyParent = enemies.transform;
     }
 }

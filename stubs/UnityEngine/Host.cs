@@ -64,6 +64,8 @@ namespace UnityEngine
             Engine.beforeUpdate = p?.atStart;
             try { Engine.Frame(); }
             finally { Engine.beforeUpdate = null; }
+            // A little real time a frame, so transfers on other threads move on as game time passes.
+            System.Threading.Thread.Sleep(2);
         }
         static Touch MakeTouch(int id, Vector2 pos, Vector2 delta, TouchPhase phase) =>
             new Touch { fingerId = id, position = pos, rawPosition = pos, deltaPosition = delta, deltaTime = Time.deltaTime, tapCount = 1, phase = phase };

@@ -262,7 +262,8 @@ namespace UnityEngine
                 else
                 {
                     string path = url;
-                    if (lower.StartsWith("file://")) path = Uri.UnescapeDataString(url.Substring(7));
+                    if (lower.StartsWith("jar:")) { lower = lower.Substring(4); path = url.Substring(4).Replace("!/", "/"); }
+                    if (lower.StartsWith("file://")) path = Uri.UnescapeDataString(path.Substring(7));
                     if (path.StartsWith("//")) path = path.Substring(1);
                     if (path.Contains("://")) m_Error = "Unsupported URL";
                     else if (!File.Exists(path)) m_Error = "Couldn't open file " + path;

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Xunit;
+
+// Job 1, first half: with no launch parameter the start opens the scan screen.
+public class StartTests
+{
+	[Fact]
+	public void NoLaunchParameterOpensTheScanScreen()
+	{
+		TestApp.Start("LoadScene");
+		Assert.Equal("LoadScene", Application.loadedLevelName);
+		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "ARScene", 2));
+		Assert.NotNull(GameObject.Find("Canvas/Tools"));
+	}
+}
