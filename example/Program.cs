@@ -10,7 +10,9 @@ public static class Program
 {
     public const string JavaClass = "com.braroto.utils.unity.SDKUtil";
 
-    // Options of the command line, read by the scene builders.
+    // Options of the command line, read by the scene builders. --server is the base address of the
+    // server stand-ins (e.g. http://127.0.0.1:8090): the scan screen's photo upload goes there, at the
+    // path of ARUIManage.screenShotURL. The sign-in address comes from Resources/zalravikConfig.
     public static string AppKey = "", Secret = "", Server, LaunchParameter;
 
     public static int Main(string[] args)
@@ -66,6 +68,8 @@ public static class Program
         Host.AddResourcesFolder(Path.Combine(root, "002_part", "Resources"));
 
         Host.JavaHandler = JavaSide;
+        // The media player's Java side: once a source is prepared it tells the video's object.
+        Host.EachFrame = () => { if (p == RuntimePlatform.Android && gallevexStubTakePreparePending() != 0) Host.UnitySendMessage(Scenes.Video, "onMediaPlayerPrepared", ""); };
         // What the phone's camera sees: "see cover" / "lose cover" (a target's data name or data-set name).
         Host.Commands["see"] = name => zalravikStubSetSeen(name, 1);
         Host.Commands["lose"] = name => zalravikStubSetSeen(name, 0);
@@ -75,6 +79,8 @@ public static class Program
 
     // The tracking stand-in's extra export (stubs/native/ZalraVik.c): which target the camera sees.
     [DllImport("ZalraVik")] static extern void zalravikStubSetSeen(string name, int on);
+    // The media stand-in's extra export (stubs/native/GalleVex.c): 1 once for each prepared source.
+    [DllImport("GalleVex")] static extern int gallevexStubTakePreparePending();
 
     // The phone's Java side of com.braroto.utils.unity.SDKUtil.
     static object JavaSide(string className, string method, object[] args)

@@ -64,6 +64,7 @@ public static partial class Scenes
     // ---- ARScene: the scan screen ----
 
     const string DataSet = "books", Target = "cover";
+    public const string Video = "Video";   // the target's video object, told by the Java side when its clip is prepared
 
     static void ARScene()
     {
@@ -81,6 +82,12 @@ public static partial class Scenes
         t.NFTPixelWidth = 600;
         t.NFTPixelHeight = 800;
         Obj("Model", target, typeof(MeshFilter), typeof(MeshRenderer));
+        // Its video: the clip example/StreamingAssets/cover.mp4, or with --server the web one at <server>/video/cover.mp4.
+        VideoPlayer video = Obj(Video, target, typeof(MeshFilter), typeof(MeshRenderer), typeof(VideoPlayer)).GetComponent<VideoPlayer>();
+        video.m_localPath = "cover.mp4";
+        video.m_webUrl = Program.Server?.TrimEnd('/') + "/video/cover.mp4";
+        video.m_isLocal = Program.Server == null;
+        video.m_isLoop = video.m_autoPlay = true;
 
         GameObject canvas = CanvasRoot();
         GameObject ray = Obj("Ray", canvas, typeof(Image), typeof(RayMoving));

@@ -7,6 +7,7 @@ public class StartTests
 	[Fact]
 	public void NoLaunchParameterOpensTheScanScreen()
 	{
+		BraroTo.First = true;
 		TestApp.Start("LoadScene");
 		Assert.Equal("LoadScene", Application.loadedLevelName);
 		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "ARScene", 2));

@@ -13,7 +13,7 @@ using Ripple.Operation;
 public class CloudReco
 {
 	public ZalraVikEngine engine;
-	private int MAX_LOCAL_NUM;
+	private int MAX_LOCAL_NUM = 30;
 	public int count=0;
 	public enum CLOUD_STATE{STATE_NULL, STATE_PROCESS, STATE_SCUESS, STATE_FAILD};
 	public CLOUD_STATE state= CLOUD_STATE.STATE_NULL;
@@ -31,8 +31,8 @@ public void update(Texture2D cameraColorCloud){
 		if(!cloudCon){
 			return;
 		}
-		// Throttles uploads: a request fires on the call where count passes MAX_LOCAL_NUM. If it
-		// were 30, every 31st eligible call would send one.
+		// Throttles uploads: a request fires on the call where count passes MAX_LOCAL_NUM, so at
+		// 30 every 31st eligible call sends one.
 		count++;
 		if(count>MAX_LOCAL_NUM){
 			// Set before sending so later calls are ignored. Every failure below resets it to

@@ -8,7 +8,7 @@ using System;
 /// </summary>
 public class VideoControl
 {
-    private List<VideoPlayer> videoplayerList;
+    private List<VideoPlayer> videoplayerList = new List<VideoPlayer>();
 
     private static VideoControl instance = null;//单例  
     private VideoPlayer lastPlayer;

@@ -22,6 +22,7 @@ public class VideoPlayerForWindows : BaseVideoPlayer
         // Each instance takes an ID from ZalraVikVpManager; the shared player's CurrentID tells
         // which instance owns it.
         m_videoPlayerId = ZalraVikVpManager.Instance.CreateVideoPlayerID();
+        player = ZalraVikVpManager.Instance.CreateSingleDSVideoPlayer();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

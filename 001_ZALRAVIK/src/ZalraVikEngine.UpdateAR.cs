@@ -59,16 +59,23 @@ public partial class ZalraVikEngine
 
             // The foreground cameras decide CameraBackground, which the background objects read.
             ConfigureForegroundCameras();
-            _cameraBgMesh = CreateCameraBackgroundMesh(0, _cameraWidth, _cameraHeight, backgroundLayer, out _cameraColorArray, out _cameraColor32Array, out _cameraTexture, out _cameraMaterial);
-            _cameraBg = CreateCameraBackground("camera background", backgroundLayer, out _cameraBackground);
-            if (useSpliteScreen)
-                m_rightCameraBgObj = CreateCameraBackground("right camera background", backgroundLayer, out m_rightCameraBackGround);
+            // pauseAR keeps the background, so a resume reuses it; StopAR destroys it.
+            if (_cameraBgMesh == null)
+            {
+                _cameraBgMesh = CreateCameraBackgroundMesh(0, _cameraWidth, _cameraHeight, backgroundLayer, out _cameraColorArray, out _cameraColor32Array, out _cameraTexture, out _cameraMaterial);
+                _cameraBg = CreateCameraBackground("camera background", backgroundLayer, out _cameraBackground);
+                if (useSpliteScreen)
+                    m_rightCameraBgObj = CreateCameraBackground("right camera background", backgroundLayer, out m_rightCameraBackGround);
+            }
             ConfigureViewports();
 
             _sceneConfigForCamera = true;
         }
 
         UpdateTexture();
+        // A drawn background has no pixel buffer: the plugin writes the frame into its texture.
+        if (_cameraTexture != null && _cameraColor32Array == null && _cameraColorArray == null)
+            ZalraVikPlugin.zalravikUpdateFrameGL(_cameraTexture.GetNativeTextureID());
 
         if (useCloudRecognition && !isReco)
         {

@@ -184,6 +184,7 @@ public class UFOGameManage : MonoBehaviour {
 		UFOGameData.miss = 0;
 		UFOGameData.b_count = 0;
 		UFOGameData.enemyCount=0;
+		CancelInvoke("CreatEnemy");
 		
 		//清空敌人
 		foreach (Transform t in enemyParent) {

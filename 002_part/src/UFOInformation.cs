@@ -25,6 +25,7 @@ public class UFOInformation : MonoBehaviour {
 		UFOGameData.win = false;
 		UFOGameData.fail = false;
 		UFOGameData.level = 1;
+		UFOGameData.gameObj.GetComponent<UFOGameManage>().CancelInvoke("CreatEnemy");
 		
 		//把之前的关卡的敌人清除
 		foreach (Transform t in EnemyParent) {

@@ -14,6 +14,8 @@ namespace UnityEngine
     {
         public static Func<string, string, object[], object> JavaHandler;
         public static Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>();
+        // The phone's side between frames (e.g. its Java side's UnitySendMessage), run before each frame.
+        public static Action EachFrame;
         public static List<string> ScreenText => GUI.lastFrame;
 
         internal static object Java(string className, string method, object[] args)
@@ -27,6 +29,7 @@ namespace UnityEngine
         {
             Engine.Clear();
             Resources.ClearCache();
+            Resources.folders.Clear();   // part of the host's setup: added again, in order, after a reset
             PlayerPrefs.Unload();
             Input.Release();
             Input.mouse = Vector3.zero;
@@ -62,6 +65,7 @@ namespace UnityEngine
             if (p != null) { Input.Set(p.mouse, p.down, p.held, p.up, p.touches); Engine.pointerTarget = p.target; }
             else { Input.Release(); Engine.pointerTarget = null; }
             Engine.beforeUpdate = p?.atStart;
+            EachFrame?.Invoke();
             try { Engine.Frame(); }
             finally { Engine.beforeUpdate = null; }
             // A little real time a frame, so transfers on other threads move on as game time passes.
@@ -194,7 +198,7 @@ namespace UnityEngine
                         case Renderer x:
                             sb.Append("  renderer " + (x.enabled ? "on" : "off"));
                             var m = x.sharedMaterial;
-                            if (m != null) sb.Append(" material " + m.name + (m.mainTexture != null ? " (" + m.mainTexture.name + ")" : ""));
+                            if (m != null) sb.Append(" material " + m.name + (m.mainTexture != null ? " (" + Picture(m.mainTexture) + ")" : ""));
                             break;
                     }
                 }
@@ -208,6 +212,14 @@ namespace UnityEngine
                 foreach (var s in ScreenText) sb.AppendLine(s);
             }
             return sb.ToString();
+        }
+
+        // A texture by name; an unnamed one a script fills (a video frame, the camera image) by its size and centre colour.
+        static string Picture(Texture t)
+        {
+            if (t.name != "" || !(t is Texture2D x)) return t.name;
+            Color32 c = x.GetPixel(x.width / 2, x.height / 2);
+            return x.width + "x" + x.height + " #" + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
         }
 
         // ---------------- console ----------------
@@ -248,6 +260,10 @@ namespace UnityEngine
                 case "pause": Pause(); break;
                 case "resume": Resume(); break;
                 case "show": Console.Write(Show()); break;
+                case "pose": // where an object is: local position, rotation (Euler) and scale
+                    var po = FindOrSay("pose", arg);
+                    if (po != null) Console.WriteLine(arg + "  at " + po.transform.localPosition.ToString("F2") + " turned " + po.transform.localEulerAngles.ToString("F0") + " scale " + po.transform.localScale.ToString("F2"));
+                    break;
                 default:
                     if (Commands != null && Commands.TryGetValue(cmd, out var action)) action(arg);
                     else Console.WriteLine("unknown command: " + cmd);

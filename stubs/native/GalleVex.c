@@ -1,11 +1,12 @@
 /* Stand-in for GalleVex (libGalleVex), the Android camera and media library that NativeAndroidPlugin
  * and VideoPlayerForAndroid import. Plain state: a camera that opens and previews, and one media
  * player with a data source, a prepare the Java side answers (the host polls
- * gallevexStubTakePreparePending and then sends onMediaPlayerPrepared), start/pause/stop, looping,
- * a 10 s clip whose position moves 33 ms on each frame render event while playing, and the bound
- * texture id. bool is the 4-byte int of the default marshaling. */
+ * gallevexStubTakePreparePending and then sends onMediaPlayerPrepared; a source is prepared when
+ * its file exists), start/pause/stop, looping, a 10 s clip whose position moves 33 ms on each frame
+ * render event while playing, and the bound texture id. bool is the 4-byte int of the default marshaling. */
 #include <string.h>
 #include <stdio.h>
+#include <sys/stat.h>
 
 #define DURATION_MS 10000
 #define FRAME_MS 33
@@ -54,7 +55,8 @@ int gallevexStubTakePreparePending(void)
 
 void VideoVoidMethod(const char *name)
 {
-    if (!strcmp(name, "prepare") || !strcmp(name, "prepareAsync")) { if (playerCreated && source[0]) prepared = preparePending = 1; }
+    struct stat st;
+    if (!strcmp(name, "prepare") || !strcmp(name, "prepareAsync")) { if (playerCreated && stat(source, &st) == 0 && S_ISREG(st.st_mode)) prepared = preparePending = 1; }
     else if (!strcmp(name, "start")) { if (prepared) playing = 1; }
     else if (!strcmp(name, "pause")) playing = 0;
     else if (!strcmp(name, "stopVideo")) playing = position = 0;

@@ -12,7 +12,7 @@ namespace ZALRAVIK.SDK.Util
     /// </summary>
     public class DSVideoPlayer
     {
-        private int nativeID;
+        private int nativeID = ZalraVikVpManager.Instance.CreateDSVideoPlayer();
         private int currentID;        
         public int CurrentID {
             get {

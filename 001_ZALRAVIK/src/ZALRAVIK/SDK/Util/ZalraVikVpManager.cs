@@ -138,7 +138,7 @@ namespace ZALRAVIK.SDK.Util
 
         private DSVideoPlayer videoInstance;
 
-        private List<int> dsVideoPlayerList;
+        private List<int> dsVideoPlayerList = new List<int>();
 
         /// <summary>
         /// Hands out a random id from [0, int.MaxValue) not yet in use; the loop retries until it
