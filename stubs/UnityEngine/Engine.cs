@@ -195,6 +195,7 @@ namespace UnityEngine
             beforeUpdate?.Invoke();
             CallAll("FixedUpdate");
             CallAll("Update");
+            RunStarts(); // as Unity's delayed Start after Update: scripts enabled this frame start before LateUpdate
             RunCoroutines();
             RunInvokes();
             CallAll("LateUpdate");
