@@ -135,7 +135,7 @@ public class ServerJobsTests : IDisposable
 		CloudReco reco = Engine().cloudReco;
 		Assert.True(TestApp.RunUntil(() => reco.count == 30));   // thirty frames counted, none sent yet
 		Assert.Empty(s.Requests);
-		Assert.True(TestApp.RunUntil(() => GameObject.Find("ZalraVikCamera/Robot") != null, 60));
+		Assert.True(TestApp.RunUntil(() => GameObject.Find("ZalraVikCamera/Robot(Clone)") != null, 60));
 		Assert.Equal(new[] { "POST " + StubServer.RecognizePath + " 200", "POST " + StubServer.KeysPath + " 200", "GET " + StubServer.BundlePrefix + "poster/8.zip 200" },
 			s.Requests.Take(3));
 		string files = Application.persistentDataPath;
@@ -145,7 +145,7 @@ public class ServerJobsTests : IDisposable
 
 		int before = s.Requests.Count;
 		TestApp.Start("ARScene", "--data", data, "--appkey", "K", "--secret", "S");
-		Assert.True(TestApp.RunUntil(() => GameObject.Find("ZalraVikCamera/Robot") != null, 60));
+		Assert.True(TestApp.RunUntil(() => GameObject.Find("ZalraVikCamera/Robot(Clone)") != null, 60));
 		List<string> again = s.Requests.Skip(before).ToList();
 		Assert.Contains("POST " + StubServer.RecognizePath + " 200", again);
 		Assert.DoesNotContain(again, r => r.Contains(StubServer.KeysPath) || r.Contains(StubServer.BundlePrefix));

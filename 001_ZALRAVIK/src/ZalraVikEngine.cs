@@ -1514,7 +1514,7 @@ public partial class ZalraVikEngine : MonoBehaviour
         mGameObject = request.asset as GameObject;
         LogUtil.Log("------------------mGameObject--------" + mGameObject);
 
-        Instantiate(mGameObject);
+        mGameObject = (GameObject)Instantiate(mGameObject);
         mGameObject.transform.SetParent(this.transform);
 
         mGameObject.SetActive(true);
