@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 /// </summary>
 public abstract class BaseVideoPlayer
 {
-	public enum VIDEO_PLAYER_TYPE { BUILDIN = 0, NETWORK, ANDROID_ASSETS }
+	public enum VIDEO_PLAYER_TYPE { ANDROID_ASSETS = 0, BUILDIN, NETWORK }
 
 	protected Texture2D m_movieTexture;
 	protected bool m_loop = false;

@@ -196,7 +196,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     {
         string str = path;
         int videoType = this.GetVideoType(path);
-        if (videoType != (int)VIDEO_PLAYER_TYPE.NETWORK)
+        if (videoType == 0)
         {
             str = System.IO.Path.Combine(UnityEngine.Application.temporaryCachePath, str);
         }
