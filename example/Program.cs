@@ -11,7 +11,7 @@ public static class Program
     public const string JavaClass = "com.braroto.utils.unity.SDKUtil";
 
     // Options of the command line, read by the scene builders. --server is the base address of the
-    // server stand-ins (e.g. http://127.0.0.1:8090): the scan screen's photo upload goes there, at the
+    // server stand-ins (http://127.0.0.1:8090 by default): the scan screen's photo upload goes there, at the
     // path of ARUIManage.screenShotURL. The sign-in address comes from Resources/zalravikConfig.
     public static string AppKey = "", Secret = "", Server, LaunchParameter;
 

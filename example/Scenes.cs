@@ -111,8 +111,8 @@ public static partial class Scenes
         ui.resetButton = reset;
         ui.takePhotoButton = takePhoto;
         ui.UIButton = new[] { exit, tools, exitButton };
-        if (Program.Server != null)
-            ui.screenShotURL = Program.Server.TrimEnd('/') + new Uri(ui.screenShotURL).PathAndQuery;
+        // The photo service is the server stand-in on this machine (port 8090 unless --server says).
+        ui.screenShotURL = (Program.Server ?? "http://127.0.0.1:8090").TrimEnd('/') + new Uri(ui.screenShotURL).PathAndQuery;
 
         GameObject reporter = Obj("Reporter", (Transform)null, typeof(Reporter));
         reporter.AddComponent<ReporterGUI>();
