@@ -27,7 +27,8 @@ public static partial class Scenes
         AudioSource shot = game.GetComponent<AudioSource>();
         shot.clip = Resources.Load<AudioClip>("shot"); // example/Resources/shot.wav
         shot.playOnAwake = false;
-        Obj("Muzzle", Obj("launcher_head", Obj("Player", game), typeof(MeshFilter), typeof(MeshRenderer)));
+        // The muzzle faces back out of the launcher: bullets fly along their own -Z.
+        Obj("Muzzle", Obj("launcher_head", Obj("Player", game), typeof(MeshFilter), typeof(MeshRenderer))).transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
         GameObject enemies = Obj("Enemy", game);
         UFOGameManage manage = game.AddComponent<UFOGameManage>();
         manage.enemy = saucers;

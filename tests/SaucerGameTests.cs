@@ -68,7 +68,8 @@ public class SaucerGameTests
 		Assert.True(AimsAt(head, cam.ViewportToWorldPoint(new Vector3(100f / Screen.width, 100f / Screen.height, 20))));
 		Vector3 p = bullet.transform.position;
 		Host.Frame();
-		Assert.NotEqual(p, bullet.transform.position);
+		Vector3 move = bullet.transform.position - p;              // a shot at the left goes left and away
+		Assert.True(move.x < 0 && move.z > 0, move.ToString());
 		Host.RunSeconds(2);
 		Assert.Null(GameObject.Find("bullet(Clone)"));
 
