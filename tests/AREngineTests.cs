@@ -136,6 +136,8 @@ public class AREngineTests
 		ZalraVikEngine engine = StartAR();
 		Assert.True(ContentCamera.projectionMatrix[0, 0] > 0);
 		Assert.Equal(0f, BackgroundLeftU);
+		engine.resetCameraDirection(ZalraVikEngine.DeviceDirection.CAMERA_DEFAULT); // DEFAULT is BACK: no restart
+		Assert.False(ZalraVikEngine.ContentFlipH);
 
 		engine.resetCameraDirection(ZalraVikEngine.DeviceDirection.CAMERA_FRONT);
 		Host.RunFrames(2);

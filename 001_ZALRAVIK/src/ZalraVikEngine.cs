@@ -1636,16 +1636,16 @@ public partial class ZalraVikEngine : MonoBehaviour
         if (UnityEngine.Application.platform != RuntimePlatform.Android && UnityEngine.Application.platform != RuntimePlatform.IPhonePlayer)
             return;
 
+		if (direction == DeviceDirection.CAMERA_DEFAULT)
+		{
+			direction =  DeviceDirection.CAMERA_BACK ;
+		}
+
 		if ( direction == CameraDirection ){
 			return;
 		}
 
         StopAR();
-
-		if (direction == DeviceDirection.CAMERA_DEFAULT)
-		{
-			direction =  DeviceDirection.CAMERA_BACK ;
-		}
 
 		CameraDirection = direction;
 
