@@ -35,8 +35,8 @@ public void update(Texture2D cameraColorCloud){
 		// 30 every 31st eligible call sends one.
 		count++;
 		if(count>MAX_LOCAL_NUM){
-			// Set before sending so later calls are ignored. Every failure below resets it to
-			// STATE_NULL so polling resumes.
+			// Set before sending so later calls are ignored. Every failure of the request chain
+			// sets it to STATE_FAILD so polling resumes.
 			state=CLOUD_STATE.STATE_PROCESS;
 			count=0;
 			cloudRequest(cameraColorCloud);
@@ -321,6 +321,7 @@ private void onRecognizeComplete(Ripple.Operation.Entry entry) {
 		}
 		string json = File.ReadAllText (request.responseFile);
 		if (string.IsNullOrEmpty(json)) {
+			state=CLOUD_STATE.STATE_FAILD;
 			return;
 		}
 		var responseMsg = json;
