@@ -106,6 +106,8 @@ public class TeachingGameTests
 		Assert.Equal(30f, model.localEulerAngles.y, 1);           // a left drag turns it by half its length in degrees
 		Host.Drag(200, 0);
 		Assert.Equal(130f, model.localEulerAngles.y, 1);
+		Host.Drag(-200, 0, 3);                                     // a flick left is a swipe: it turns the other way
+		Assert.Equal(130f + 200f / 0.1f / 100f * 50f / 30f, model.localEulerAngles.y, 1);
 
 		Quaternion before = model.rotation;
 		Host.Pinch(1.5f, 30);

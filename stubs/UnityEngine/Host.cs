@@ -122,16 +122,17 @@ namespace UnityEngine
         public static void Touch(float x, float y) => PressAndRelease(new Vector3(x, y, 0f), null, null, null);
 
         const int Steps = 8;
-        // One finger (and the mouse) moves by (dx, dy) over 8 frames, between a press and a release frame.
-        public static void Drag(float dx, float dy)
+        // One finger (and the mouse) moves by (dx, dy) over `steps` frames (8 when left out),
+        // between a press and a release frame.
+        public static void Drag(float dx, float dy, int steps = Steps)
         {
-            Vector2 d = new Vector2(dx, dy), start = (Vector2)Center - d / 2f, step = d / Steps;
-            for (int i = 0; i <= Steps + 1; i++)
+            Vector2 d = new Vector2(dx, dy), start = (Vector2)Center - d / 2f, step = d / steps;
+            for (int i = 0; i <= steps + 1; i++)
             {
-                var phase = i == 0 ? TouchPhase.Began : i <= Steps ? TouchPhase.Moved : TouchPhase.Ended;
-                Vector2 pos = start + step * Math.Min(i, Steps);
+                var phase = i == 0 ? TouchPhase.Began : i <= steps ? TouchPhase.Moved : TouchPhase.Ended;
+                Vector2 pos = start + step * Math.Min(i, steps);
                 Vector2 delta = phase == TouchPhase.Moved ? step : Vector2.zero;
-                RunFrame(new Pointer { mouse = pos, down = i == 0, held = i <= Steps, up = i > Steps, touches = new[] { MakeTouch(0, pos, delta, phase) } });
+                RunFrame(new Pointer { mouse = pos, down = i == 0, held = i <= steps, up = i > steps, touches = new[] { MakeTouch(0, pos, delta, phase) } });
             }
         }
         // Two fingers around the centre spread by `scale` and turn by `degrees` (counter-clockwise).
@@ -254,7 +255,7 @@ namespace UnityEngine
                 case "click": Click(arg); break;
                 case "tap": Tap(arg); break;
                 case "touch": Touch(F(a[0]), F(a[1])); break;
-                case "drag": Drag(F(a[0]), F(a[1])); break;
+                case "drag": Drag(F(a[0]), F(a[1]), a.Length > 2 ? int.Parse(a[2], CultureInfo.InvariantCulture) : Steps); break;
                 case "pinch": Pinch(F(a[0]), F(a[1])); break;
                 case "gui": Gui(arg); break;
                 case "pause": Pause(); break;
