@@ -64,6 +64,24 @@ public class VideoTests
 	}
 
 	[Fact]
+	public void AWindowsPlayerOpensAnotherClipAndCloseDestroysItsTexture()
+	{
+		string data = TestApp.Start("ARScene", "--platform", "WindowsEditor", "--appkey", "K", "--secret", "S");
+		Directory.CreateDirectory(data);
+		string other = Path.Combine(data, "other.mp4");
+		File.WriteAllText(other, "other clip");
+		var player = new VideoPlayerForWindows(Video);
+		Texture2D shown = null;
+		Assert.Equal(0, player.Open(Path.Combine(Application.streamingAssetsPath, "cover.mp4"), t => shown = t));
+		player.seekTo(5000);
+		Assert.Equal(0, player.Open(other, t => shown = t));            // opened, not the old clip's texture
+		Assert.Equal(0, player.getCurrentPosition());
+		player.Close();
+		Host.Frame();
+		Assert.True(shown == null);
+	}
+
+	[Fact]
 	public void WebVideoIsDownloadedOnceIntoTheCacheAndARefusalShowsTheErrorImage()
 	{
 		string url = Serve(out StubServer server);

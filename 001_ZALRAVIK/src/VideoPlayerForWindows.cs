@@ -14,6 +14,7 @@ public class VideoPlayerForWindows : BaseVideoPlayer
     private int m_videoWidth;
     private int m_videoHeight;
     private int m_videoPlayerId;
+    private string m_resource;
     private delegate void DelegateOnPrepared(int msg);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -89,9 +90,9 @@ public class VideoPlayerForWindows : BaseVideoPlayer
     public override int Open(string resource, Action<Texture2D> prepareTexture)
     {
         int num;
-        // When this instance already owns the player, the existing texture is handed back and 1 is
-        // returned without reopening.
-        if (player != null && player.CurrentID == m_videoPlayerId)
+        // When this instance already owns the player with the same clip, the existing texture is
+        // handed back and 1 is returned without reopening.
+        if (player != null && player.CurrentID == m_videoPlayerId && resource == m_resource)
         {
             prepareTexture(m_movieTexture);
             num = 1;
@@ -105,17 +106,22 @@ public class VideoPlayerForWindows : BaseVideoPlayer
                 // Claims the shared player before opening, so other instances' Open sees a
                 // different owner and reopens.
                 player.CurrentID = m_videoPlayerId;
+                m_resource = resource;
                 string fileName = resource;
                 player.Open(fileName);
                 player.Loop(m_loop);
                 player.GetDimension(ref m_videoWidth, ref m_videoHeight);
                 if ((m_videoWidth > 0) && (m_videoHeight > 0))
                 {
-                    // Texture and buffer are kept from an earlier open; Close nulls them so a new
-                    // clip gets sizes matching its dimensions.
-                    if (m_movieTexture == null)
+                    // Texture and buffer are kept from an earlier open of the same size; a clip of
+                    // another size gets new ones matching its dimensions.
+                    if (m_movieTexture == null || m_movieTexture.width != m_videoWidth || m_movieTexture.height != m_videoHeight)
+                    {
+                        if (m_movieTexture != null)
+                            UnityEngine.Object.Destroy(m_movieTexture);
                         m_movieTexture = new Texture2D(m_videoWidth, m_videoHeight, TextureFormat.ARGB32, false);
-                    if (m_frameData == null)
+                    }
+                    if (m_frameData == null || m_frameData.Length != m_videoWidth * m_videoHeight)
                         m_frameData = new Color32[m_videoWidth * m_videoHeight];
                     m_movieTexture.hideFlags = HideFlags.HideAndDontSave;
                     m_movieTexture.filterMode = FilterMode.Bilinear;
@@ -155,6 +161,9 @@ public class VideoPlayerForWindows : BaseVideoPlayer
             player.Close();
             m_videoWidth = 0;
             m_videoHeight = 0;
+            m_resource = null;
+            if (m_movieTexture != null)
+                UnityEngine.Object.Destroy(m_movieTexture);
             m_movieTexture = null;
             m_frameData = null;
             num = 0;
