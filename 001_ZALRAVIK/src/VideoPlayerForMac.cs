@@ -25,6 +25,11 @@ public class VideoPlayerForMac : BaseVideoPlayer
     /// callback receives only that integer.
     /// </summary>
     static Hashtable players;
+    /// <summary>
+    /// The one delegate handed to every native open, kept here so the collector cannot reclaim it
+    /// before the native side calls it.
+    /// </summary>
+    static readonly Callback readyCallback = new Callback (onVideoReady);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     static int pushPlayer (VideoPlayerForMac player)
@@ -161,10 +166,15 @@ public class VideoPlayerForMac : BaseVideoPlayer
 		buffer = new byte[texture.width * texture.height * 4];
 		// Cleared before the callback runs, so the callback can call Open again.
 		progressing = false;
+		// The texture of an earlier clip is replaced by this one.
+		if (this.texture != null)
+			UnityEngine.Object.Destroy (this.texture);
 		this.texture = texture;
-		callback (texture);
-		// Dropped after one use, so the ready callback fires once per open.
+		// Dropped before its one use, so the ready callback fires once per open and a callback
+		// set by an Open inside it is kept.
+		Action<Texture2D> ready = callback;
 		callback = null;
+		ready (texture);
 		// Loads the first frame so the texture is not shown empty.
 		UpdateTexture (texture);
 		m_gameObject.PlayMaterial.SetFloat ("_FlipX", 1f);
@@ -191,8 +201,14 @@ public class VideoPlayerForMac : BaseVideoPlayer
 			this.callback = ready;
 			this.path = resource;
 			progressing = true;
-			video_texture_open (pushPlayer (this), nativePtr, resource, false,
-				new Callback (onVideoReady));
+			int self = pushPlayer (this);
+			if (!video_texture_open (self, nativePtr, resource, false, readyCallback)) {
+				// A failed open frees the player, and the next Open tries the file again.
+				erasePlayer (self);
+				path = null;
+				progressing = false;
+				return 0;
+			}
 		} else {
 			ready (texture);
 			// Hides the object for 0.25 seconds when an existing texture is reused.
@@ -235,6 +251,8 @@ public class VideoPlayerForMac : BaseVideoPlayer
     public override int Close ()
 	{
 		video_texture_close (nativePtr);
+		// The next Open of the same path opens it again.
+		path = null;
 
 		return 0;
 	}

@@ -119,10 +119,15 @@ public class VideoPlayerForiOS : BaseVideoPlayer
         // buffer must be allocated before UpdateTexture runs.
         buffer = new byte[texture.width * texture.height * 4];
         progressing = false;
+        // The texture of an earlier clip is replaced by this one.
+        if (this.texture != null)
+            UnityEngine.Object.Destroy(this.texture);
         this.texture = texture;
-        callback(texture);
-        // The callback is cleared so it is invoked only once per open.
+        // The callback is cleared before it runs, so it is invoked only once per open and a
+        // callback set by an Open inside it is kept.
+        Action<Texture2D> ready = callback;
         callback = null;
+        ready(texture);
         UpdateTexture(texture);
         m_gameObject.PlayMaterial.SetFloat("_FlipX", 1);
     }
@@ -168,13 +173,21 @@ public class VideoPlayerForiOS : BaseVideoPlayer
             callback = ready;
             path = resource;
             progressing = true;
-            video_texture_open(
-                pushPlayer(this),
+            int self = pushPlayer(this);
+            if (!video_texture_open(
+                self,
                 nativePtr,
                 resource,
                 false,
                 onVideoReady
-            );
+            ))
+            {
+                // A failed open frees the player, and the next Open tries the file again.
+                erasePlayer(self);
+                path = null;
+                progressing = false;
+                return 0;
+            }
         }
         else
         {
@@ -192,6 +205,8 @@ public class VideoPlayerForiOS : BaseVideoPlayer
     public override int Close()
     {
         video_texture_close(nativePtr);
+        // The next Open of the same path opens it again.
+        path = null;
         return 0;
     }
 
