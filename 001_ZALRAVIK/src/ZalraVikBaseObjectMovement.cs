@@ -133,7 +133,8 @@ public class ZalraVikBaseObjectMovement : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static bool hasPov()
     {
-        return _pov != null;
+        // A POV whose flag was switched off no longer counts.
+        return _pov != null && _pov.isPovObject;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

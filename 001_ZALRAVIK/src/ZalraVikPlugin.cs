@@ -53,7 +53,10 @@ public static class ZalraVikPlugin {
             logCallback = lcb;
             // The handle keeps the delegate reachable while native code holds a pointer to it;
             // without it the collector could reclaim the delegate and a later native log call
-            // would land on freed memory.
+            // would land on freed memory. A handle of an earlier callback is freed first.
+            if (logCallbackGCH.IsAllocated) {
+                logCallbackGCH.Free ();
+            }
             logCallbackGCH = GCHandle.Alloc (logCallback);
         }
 
