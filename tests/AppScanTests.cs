@@ -81,10 +81,12 @@ public class AppScanTests
 		Assert.Equal(new[] { "CAMERA_BACK", "CAMERA_FRONT restarted", "CAMERA_BACK restarted" }, seen);
 	}
 
-	[Fact]
-	public void TakePhotoHidesTheButtonsAndSavesThePngNamedInTestTxt()
+	[Theory]
+	[InlineData("Android", "/mnt/sdcard/DCIM/ARphoto/")]
+	[InlineData("WindowsEditor", null)]   // off Android the photo lands beside test.txt
+	public void TakePhotoHidesTheButtonsAndSavesThePngNamedInTestTxt(string platform, string folder)
 	{
-		TestApp.Start("ARScene");
+		TestApp.Start("ARScene", "--platform", platform);
 		Host.Frame();
 		var seen = GameObject.Find("Canvas/Tools").AddComponent<Seen>();
 		seen.Log.Clear();
@@ -93,7 +95,7 @@ public class AppScanTests
 		Assert.NotNull(GameObject.Find("Canvas/Exit"));
 
 		string name = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "test.txt")).Single();
-		string png = "/mnt/sdcard/DCIM/ARphoto/" + name;
+		string png = (folder ?? Application.persistentDataPath + "/") + name;
 		try
 		{
 			Assert.Matches(@"^Image\d+\.png$", name);

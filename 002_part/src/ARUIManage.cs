@@ -174,6 +174,7 @@ public class ARUIManage : MonoBehaviour
 		streamWriter.WriteLine(this.filename);
 		streamWriter.Close();
 		streamWriter.Dispose();
+		this.destination = Application.persistentDataPath + "/" + this.filename;
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			// The folder is created once, and the photo is written as folder plus filename.
