@@ -102,8 +102,9 @@ public class ARUIManage : MonoBehaviour
 			string data = "10001";
 			string text3 = "oppo";
 			Debug.LogError(text2);
-			// t and filename are assigned only in getTexture2d, so this uploads the latest photo.
-			byte[] bytes = this.t.EncodeToPNG();
+			// destination and filename are assigned only in getTexture2d, so this uploads the latest
+			// photo as saved there (t is compressed by then and cannot be encoded again).
+			byte[] bytes = File.ReadAllBytes(this.destination);
 			// This query string is appended to screenShotURL in UploadPNG.
 			string text4 = string.Concat(new string[]
 			{

@@ -122,7 +122,8 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Resize(int width, int height) { Init(width, height, format); return true; }
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { Init(width, height, format); return true; }
-        public void Compress(bool highQuality) { }
+        // As on a GPU with DXT: RGB24 becomes DXT1, the rest DXT5; EncodeToPNG then refuses it, as Unity does.
+        public void Compress(bool highQuality) { format = format == TextureFormat.RGB24 ? TextureFormat.DXT1 : TextureFormat.DXT5; }
 
         // The screen is black: nothing is rendered here.
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
@@ -146,6 +147,7 @@ namespace UnityEngine
         }
         public byte[] EncodeToPNG()
         {
+            if (format == TextureFormat.DXT1 || format == TextureFormat.DXT5) throw new ArgumentException("Unsupported texture format - needs to be ARGB32, RGBA32, RGB24 or Alpha8");
             bool rgb = format == TextureFormat.RGB24;
             using (var ms = new MemoryStream())
             {
