@@ -33,6 +33,15 @@ public class AppScanTests
 		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "GameScene", 5));
 		Assert.Equal("hello\nmodel\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "teach.pack")));
 		Assert.Equal(new[] { "GET /packs/teach.pack 200" }, server.Requests);
+
+		// A pack the server lacks: the error stays on the progress text and the start stays.
+		BraroTo.First = true;
+		TestApp.Start("LoadScene", server.Url + "/packs/none.pack");
+		var progress = GameObject.Find("Canvas/Progress").GetComponent<UnityEngine.UI.Text>();
+		Assert.True(TestApp.RunUntil(() => progress.text.StartsWith("下载失败："), 5));
+		Host.RunFrames(3);
+		Assert.StartsWith("下载失败：", progress.text);
+		Assert.Equal("LoadScene", Application.loadedLevelName);
 		server.Stop();
 
 		// The next start, same data folder and URL, server gone: the cached pack opens the game.

@@ -112,6 +112,9 @@ public class BraroTo : MonoBehaviour
 				} else {
 					Debug.LogError("----写入文件失败");
 				}
+			} else {
+				netLoad = false;
+				progress.text = "下载失败：" + www.error;
 			}
 		}
 	}
