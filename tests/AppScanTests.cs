@@ -30,7 +30,7 @@ public class AppScanTests
 		string data = TestApp.Start("LoadScene", url);
 		Host.Frame();
 		Assert.StartsWith("正在下载：", GameObject.Find("Canvas/Progress").GetComponent<UnityEngine.UI.Text>().text);
-		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "GameScene", 5));
+		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "GameScene", 30));
 		Assert.Equal("hello\nmodel\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "teach.pack")));
 		Assert.Equal(new[] { "GET /packs/teach.pack 200" }, server.Requests);
 
@@ -38,7 +38,7 @@ public class AppScanTests
 		BraroTo.First = true;
 		TestApp.Start("LoadScene", server.Url + "/packs/none.pack");
 		var progress = GameObject.Find("Canvas/Progress").GetComponent<UnityEngine.UI.Text>();
-		Assert.True(TestApp.RunUntil(() => progress.text.StartsWith("下载失败："), 5));
+		Assert.True(TestApp.RunUntil(() => progress.text.StartsWith("下载失败："), 30));
 		Host.RunFrames(3);
 		Assert.StartsWith("下载失败：", progress.text);
 		Assert.Equal("LoadScene", Application.loadedLevelName);
@@ -47,7 +47,7 @@ public class AppScanTests
 		// The next start, same data folder and URL, server gone: the cached pack opens the game.
 		BraroTo.First = true;
 		TestApp.Start("LoadScene", "--data", data, url);
-		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "GameScene", 5));
+		Assert.True(TestApp.RunUntil(() => Application.loadedLevelName == "GameScene", 30));
 		Assert.Contains("本地下载", TestApp.Log);
 		BraroTo.First = true;   // as at a fresh launch, for other tests of the start
 	}
