@@ -57,11 +57,11 @@ public class BraroTo : MonoBehaviour
 	/// </summary>
 	void Update ()
 	{
-		ShowProgress (netLoad, www, "正在下载：");
-		ShowProgress (localLoad, www, "正在加载：");
+		ShowProgress (ref netLoad, www, "正在下载：");
+		ShowProgress (ref localLoad, www, "正在加载：");
 	}
 	
-	void ShowProgress (bool loading, WWW bundle, string tip)
+	void ShowProgress (ref bool loading, WWW bundle, string tip)
 	{
 		if (loading) {
 			if (!bundle.isDone) {
