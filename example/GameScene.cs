@@ -1,4 +1,4 @@
-// GameScene: the teaching game (HL* scripts in 002_part/src), built in code.
+// GameScene: the teaching game (HL* scripts in App/src), built in code.
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -64,8 +64,8 @@ public static class Program
 
         // The example's own settings first, so they take precedence over the shipped ones.
         Host.AddResourcesFolder(Path.Combine(root, "example", "Resources"));
-        Host.AddResourcesFolder(Path.Combine(root, "001_ZALRAVIK", "Resources"));
-        Host.AddResourcesFolder(Path.Combine(root, "002_part", "Resources"));
+        Host.AddResourcesFolder(Path.Combine(root, "ZALRAVIK", "Resources"));
+        Host.AddResourcesFolder(Path.Combine(root, "App", "Resources"));
 
         Host.JavaHandler = JavaSide;
         // The media player's Java side: once a source is prepared it tells the video's object.

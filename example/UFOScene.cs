@@ -1,4 +1,4 @@
-// UFOScene: the saucer-shooting game (UFO* scripts in 002_part/src), built in code.
+// UFOScene: the saucer-shooting game (UFO* scripts in App/src), built in code.
 using UnityEngine;
 using UnityEngine.UI;
 

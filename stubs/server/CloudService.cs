@@ -1,4 +1,4 @@
-// Stand-in for the SDK's cloud recognition service (001_ZALRAVIK/src/CloudReco.cs; its addresses come
+// Stand-in for the SDK's cloud recognition service (ZALRAVIK/src/CloudReco.cs; its addresses come
 // from the sign-in reply: apis.recognize.recognize and apis.recognize.get_keys). It holds one target:
 //   <dir>/cloud/<targetId>/<targetId>.db        the target's key file (tracking data)
 //   <dir>/cloud/<targetId>/<targetId>.unity3d   its content bundle (the same one for every platform)

@@ -1,4 +1,4 @@
-// Stand-in for the app's photo service (002_part/src/ARUIManage.cs, UploadPNG): the multipart upload
+// Stand-in for the app's photo service (App/src/ARUIManage.cs, UploadPNG): the multipart upload
 // at the path the code names. The file part is stored under its file name in <dir>/photos/, the query
 // string (the fields the app sends in the address) in "<file name>.txt" beside it; answers success.
 using System.Collections.Generic;

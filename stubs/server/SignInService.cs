@@ -1,4 +1,4 @@
-// Stand-in for the SDK's sign-in service (001_ZALRAVIK/src/Oauth.cs, ZalraVikUtils.authRequest; the
+// Stand-in for the SDK's sign-in service (ZALRAVIK/src/Oauth.cs, ZalraVikUtils.authRequest; the
 // address is Oauth.oauthUrl, default https://api.vendor.example/auth/sdk, set by "oauthUrl" in
 // Resources/zalravikConfig). It is a licence server, so this stand-in ALWAYS refuses, by design: it
 // answers {"retCode":"1","comment":...}; no key, request or setting passes it. The field names of
