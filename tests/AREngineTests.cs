@@ -15,7 +15,7 @@ public class TrackingMessages : MonoBehaviour
 	void LostTarget(ZalraVikTarget t) => Heard.Add("LostTarget");
 }
 
-// Jobs 11, 12, 13 and 17: the AR engine, image-target tracking, camera settings and the data-set
+// The AR engine, image-target tracking, camera settings and the data-set
 // list, through the example's ARScene on the native stand-ins, then the rules they rest on.
 public class AREngineTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 (pack download and cache), 2 (scan screen), 3 (camera switch), 4 (take photo), 6 (leaving),
+// Pack download and cache, the scan screen, the camera switch, taking a photo and leaving,
 // then the rule ARUIManage.ToBinary.
 public class AppScanTests
 {

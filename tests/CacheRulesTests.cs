@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The rules that cloud recognition (job 15) and web video (job 16) rest on: the cache list, the
+// The rules that cloud recognition and web video rest on: the cache list, the
 // prefab name of a bundle path, and a zip made by the SDK coming back through DecompressFile.
 public class CacheRulesTests
 {

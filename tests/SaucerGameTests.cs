@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 9 (the saucer game in UFOScene) and job 10 (the log viewer in ARScene), then the game's limits.
+// The saucer game in UFOScene and the log viewer in ARScene, then the game's limits.
 public class SaucerGameTests
 {
 	// The end and level flags are static and only a new process clears them.
@@ -123,7 +123,7 @@ public class SaucerGameTests
 		Assert.Equal(4, UFOGameData.enemyCount);
 	}
 
-	// Job 10: the Reporter object's ReporterGUI draws the log lines on the scan screen.
+	// The Reporter object's ReporterGUI draws the log lines on the scan screen.
 	[Fact]
 	public void TheLogViewerDrawsTheLogLines()
 	{

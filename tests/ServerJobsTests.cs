@@ -15,7 +15,7 @@ using UnityEngine;
 using Xunit;
 using RippleQueue = Ripple.Operation.Queue;
 
-// Jobs 5, 14 and 15 (photo upload, SDK sign-in, cloud recognition) against the server stand-ins
+// Photo upload, SDK sign-in and cloud recognition against the server stand-ins
 // started in-process, and the rules they rest on. The sign-in service always refuses, so what needs
 // a signed-in session starts from a stored sign-in reply (OauthResult.setResult).
 public class ServerJobsTests : IDisposable
@@ -66,9 +66,9 @@ public class ServerJobsTests : IDisposable
 		return string.Concat(Encoding.UTF8.GetBytes(text).Select(b => Convert.ToString(b, 2).PadLeft(8, '0')));
 	}
 
-	// Job 5: take a photo, then upload it: the photo service gets the PNG and the query in bit strings.
+	// Take a photo, then upload it: the photo service gets the PNG and the query in bit strings.
 	[Fact]
-	public void Job5_PhotoIsUploadedWithItsQuery()
+	public void PhotoIsUploadedWithItsQuery()
 	{
 		TestApp.Start("ARScene", "--server", s.Url);
 		Host.Frame();
@@ -86,10 +86,10 @@ public class ServerJobsTests : IDisposable
 		if (File.Exists(phoneCopy)) File.Delete(phoneCopy);
 	}
 
-	// Job 14: with a key and the sign-in address of Resources/zalravikConfig, the engine sends the signed
+	// With a key and the sign-in address of Resources/zalravikConfig, the engine sends the signed
 	// request five times in all, then draws the refusal's comment.
 	[Fact]
-	public void Job14_RefusedSignInIsSentFiveTimesThenItsCommentIsDrawn()
+	public void RefusedSignInIsSentFiveTimesThenItsCommentIsDrawn()
 	{
 		string res = Path.Combine(dir, "Resources");
 		Directory.CreateDirectory(res);
@@ -118,11 +118,11 @@ public class ServerJobsTests : IDisposable
 		finally { Application.logMessageReceived -= hook; }
 	}
 
-	// Job 15 behind the licence: throttled frames go out, the match's key package and bundle are unzipped
+	// Cloud recognition behind the licence: throttled frames go out, the match's key package and bundle are unzipped
 	// into the cloud folders and listed, the bundle's object appears under the engine; a second start
 	// with the same data loads it from the cache without a download.
 	[Fact]
-	public void Job15_CloudMatchIsDownloadedLoadedAndThenCached()
+	public void CloudMatchIsDownloadedLoadedAndThenCached()
 	{
 		string target = Path.Combine(dir, "cloud", "poster");
 		Directory.CreateDirectory(target);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 1, first half: with no launch parameter the start opens the scan screen.
+// With no launch parameter the start opens the scan screen.
 public class StartTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7 (teaching game) and 8 (model handling) through the example's GameScene, and the rules they
+// The teaching game and its model handling through the example's GameScene, and the rules they
 // rest on: the quiz's wrong pictures and the grid's first/passed state from PlayerPrefs.
 public class TeachingGameTests
 {

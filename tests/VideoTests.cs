@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 16: video on the example's target (ImageTarget/Video), a local clip on Windows, then the web
+// Video on the example's target (ImageTarget/Video), a local clip on Windows, then the web
 // video's cache and refusal, one video at a time, and Android's prepared message.
 public class VideoTests
 {
