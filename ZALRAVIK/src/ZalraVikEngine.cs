@@ -314,11 +314,9 @@ public partial class ZalraVikEngine : MonoBehaviour
 
         loadTarget(false);
 
-        bool isPlaying = Application.isPlaying;
-
         // While playing, reaching the lines below means StartAR succeeded, which it never does on
         // the first call with an empty key or secret. That is why Trim cannot meet a null here.
-        if (isPlaying && !StartAR())
+        if (Application.isPlaying && !StartAR())
         {
             return;
         }
@@ -355,9 +353,7 @@ public partial class ZalraVikEngine : MonoBehaviour
     private void loadConfig()
     {
         TextAsset textAsset = Resources.Load("zalravikConfig", typeof(TextAsset)) as TextAsset;
-        bool exist = textAsset != null;
-
-        if (!exist)
+        if (textAsset == null)
             return;
 
         string str = textAsset.text.ToString();
@@ -393,8 +389,7 @@ public partial class ZalraVikEngine : MonoBehaviour
         // background objects, unlike StopAR.
         if (paused)
         {
-            bool wasRunning = _running;
-            if (wasRunning)
+            if (_running)
             {
                 pauseAR();
                 _runOnUnpause = true;
@@ -402,8 +397,7 @@ public partial class ZalraVikEngine : MonoBehaviour
         }
         else
         {
-            bool exitPause = _runOnUnpause;
-            if (exitPause)
+            if (_runOnUnpause)
             {
                 StartAR();
                 _runOnUnpause = false;
@@ -422,9 +416,7 @@ public partial class ZalraVikEngine : MonoBehaviour
         {
             UpdateAR();
 
-            bool debug = ISDEBUG;
-
-            if (debug)
+            if (ISDEBUG)
             {
                 CalculateFPS();
             }
@@ -529,10 +521,9 @@ public partial class ZalraVikEngine : MonoBehaviour
 		}	
 
         TextAsset textAsset = Resources.Load("cameradata/" + cameraParam, typeof(TextAsset)) as TextAsset;
-        bool textExist = textAsset != null;
         // Without the camera parameter asset the engine does not start and no dialog is shown. The
         // clear camera created above stays in place.
-        if (!textExist)
+        if (textAsset == null)
             return ret;
 
         byte[] data = textAsset.bytes;
@@ -824,9 +815,7 @@ public partial class ZalraVikEngine : MonoBehaviour
 			clearCamera.cullingMask = 0;
 			clearCamera.depth = 0f;
 
-			bool flag = CameraBackground;
-
-			if (flag) {
+			if (CameraBackground) {
 				clearCamera.backgroundColor = new Color(0f, 0f, 0f, 1f);
 			} else {
 				clearCamera.backgroundColor = new Color(0f, 0f, 0f, 0f);
@@ -851,10 +840,7 @@ public partial class ZalraVikEngine : MonoBehaviour
         textureWidth = w;
         textureHeight = h;
 
-        bool useBackground = CameraBackground;
-        bool useColour32 = _useColor32;
-
-		if (useBackground)
+		if (CameraBackground)
 		{		
 
 		    vbt = new Texture2D(textureWidth, textureHeight, TextureFormat.RGBA32, false);
@@ -885,9 +871,7 @@ public partial class ZalraVikEngine : MonoBehaviour
 			vbm.mainTexture = vbt;
 
 			// The small texture is created only while no background mesh exists.
-			bool exists = _cameraBgMesh == null;
-
-			if (exists) {
+			if (_cameraBgMesh == null) {
 					structureColor32ForCloud(w,h);
 			}
 			
@@ -911,7 +895,7 @@ public partial class ZalraVikEngine : MonoBehaviour
 
             // Without a drawn background, only a CPU pixel buffer of w * h is allocated, as
             // Color32 or Color depending on _useColor32.
-            if (useColour32)
+            if (_useColor32)
             {
                 vbca = null;
                 vbc32a = new Color32[w * h];
@@ -964,8 +948,7 @@ public partial class ZalraVikEngine : MonoBehaviour
         vbc.projectionMatrix = Matrix4x4.identity;
         vbc.orthographic = true;
 
-        bool flag = ContentRotate90;
-        if (flag)
+        if (ContentRotate90)
             vbc.projectionMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(90f, Vector3.back), Vector3.one) * vbc.projectionMatrix;
 
 
@@ -1390,8 +1373,7 @@ public partial class ZalraVikEngine : MonoBehaviour
     void OnGUI()
     {
 
-        bool toDisplay = showGUIErrorDialog;
-        if (toDisplay)
+        if (showGUIErrorDialog)
         {
             // The first call sizes the window. It is then centred with that size and drawn again.
             showGUIErrorDialogWinRect = GUILayout.Window(0, showGUIErrorDialogWinRect, DrawErrorDialog, "Error");
@@ -1430,9 +1412,7 @@ public partial class ZalraVikEngine : MonoBehaviour
             GUI.Label(new Rect(commentX, commentY, 60, 300), comment, styleResult);
         }
 
-        bool SoHToShow = ISDEBUG && versionError;
-
-        if (SoHToShow)
+        if (ISDEBUG && versionError)
         {
             GUIStyle style = new GUIStyle();
             style.normal.textColor = new Color(1f, 1f, 1f, 0.5f);
@@ -1519,8 +1499,7 @@ public partial class ZalraVikEngine : MonoBehaviour
 
         mGameObject.SetActive(true);
 
-        bool nftExist = !cloudGameObjects.Contains(mGameObject);
-        if (nftExist)
+        if (!cloudGameObjects.Contains(mGameObject))
         {
             cloudGameObjects.Add(mGameObject);
         }
