@@ -604,13 +604,9 @@ public partial class ZalraVikEngine : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool StopAR()
     {
-        bool ret = false;
-
-        bool running = _running;
-
-		if (!running)
+		if (!_running)
 		{	        
-			return ret;
+			return false;
 		}
 
         LogUtil.Log(TAG + " ==   StopAR()");
@@ -631,21 +627,16 @@ public partial class ZalraVikEngine : MonoBehaviour
         DestroyClearCamera();    
 
         _running = false;
-        ret = true;
 
-        return ret;
+        return true;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool pauseAR()
     {
-        bool ret = false;
-
-        bool running = _running;
-
-		if (!running)
+		if (!_running)
         {
-            return ret;
+            return false;
         }
 
         LogUtil.Log(TAG + " ==   pauseAR()");
@@ -662,9 +653,8 @@ public partial class ZalraVikEngine : MonoBehaviour
         }
 
         _running = false;
-        ret = true;
 
-       return ret;
+       return true;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -802,8 +792,6 @@ public partial class ZalraVikEngine : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private bool CreateClearCamera()
     {
-        bool result = false;
-
 		if ((clearCamera = GetComponent<Camera>()) == null)
         {
                 clearCamera = gameObject.AddComponent<Camera>();
@@ -820,14 +808,8 @@ public partial class ZalraVikEngine : MonoBehaviour
 			} else {
 				clearCamera.backgroundColor = new Color(0f, 0f, 0f, 0f);
 			}
-
-				result = true;
         } 
-        else
-        {
-            result = true;
-        }
-        return (result);
+        return true;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1070,17 +1052,14 @@ public partial class ZalraVikEngine : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private bool DestroyClearCamera()
     {
-		bool ret = false;
-
 		if (clearCamera != null)
 		{
 			// Only the reference is dropped. The Camera component stays on the GameObject, and the
 			// next CreateClearCamera finds it again through GetComponent.
 			clearCamera = null;
 		}
-        ret = true;
 
-        return (ret);
+        return true;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
