@@ -356,8 +356,8 @@ public partial class ZalraVikEngine : MonoBehaviour
         if (textAsset == null)
             return;
 
-        string str = textAsset.text.ToString();
-        JSONNode jsonConfig = JSONNode.Parse(str);
+        string configText = textAsset.text;
+        JSONNode jsonConfig = JSONNode.Parse(configText);
 
         // The config file decides the debug state for every instance, because ISDEBUG is static.
         ISDEBUG = jsonConfig["isDebug"].AsBool;
@@ -371,7 +371,7 @@ public partial class ZalraVikEngine : MonoBehaviour
             Oauth.oauthUrl = oauthUrl;
         }
 
-        LogUtil.Log(str);
+        LogUtil.Log(configText);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -713,7 +713,7 @@ public partial class ZalraVikEngine : MonoBehaviour
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void SetCameraAlpha(float a)
 	{
-		if (_cameraMaterial != (Material)null)
+		if (_cameraMaterial != null)
 		{
 			_cameraMaterial.color = new Color(1f, 1f, 1f, a);
 		}
