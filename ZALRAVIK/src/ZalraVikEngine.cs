@@ -466,7 +466,7 @@ public partial class ZalraVikEngine : MonoBehaviour
     {
         string fourcc = "BGRA";
         bool ret = false;
-        string r = string.Empty;
+        string cameraConfig = string.Empty;
 
         // The flag is cleared after the dialog is raised, so only the first call after a failed
         // Awake is refused for a missing key. Later calls go on to start the camera.
@@ -493,30 +493,30 @@ public partial class ZalraVikEngine : MonoBehaviour
         {
             case RuntimePlatform.OSXEditor:  
             case RuntimePlatform.OSXPlayer:	
-                r = cameraConfigMacOSX;
+                cameraConfig = cameraConfigMacOSX;
                 break;
           case RuntimePlatform.WindowsEditor:
 		  case RuntimePlatform.WindowsPlayer:				  	  				  
-			  r = cameraConfigWindows;
+			  cameraConfig = cameraConfigWindows;
               break;
 
             case RuntimePlatform.WSAPlayerX86:
             case RuntimePlatform.WSAPlayerX64:
             case RuntimePlatform.WSAPlayerARM:
-                r = cameraConfigWindowsStore;
+                cameraConfig = cameraConfigWindowsStore;
                 break;
 
             case RuntimePlatform.Android:
                 // Android also receives the cache directory and, unless non-RGB cameras are
                 // allowed, a forced BGRA pixel format.
-                r = cameraConfigAndroid + " -cachedir=\"" + Application.temporaryCachePath + "\"" + (!AllowNonRGBCamera ? " -format="+ fourcc : "" );
+                cameraConfig = cameraConfigAndroid + " -cachedir=\"" + Application.temporaryCachePath + "\"" + (!AllowNonRGBCamera ? " -format="+ fourcc : "" );
                 break;
             case RuntimePlatform.IPhonePlayer:
                 setiOSCameraOption();
-                r = cameraConfigiOS + (!AllowNonRGBCamera ? " -format="+ fourcc : "" );
+                cameraConfig = cameraConfigiOS + (!AllowNonRGBCamera ? " -format="+ fourcc : "" );
                 break;
           default:
-			  r = "";
+			  cameraConfig = "";
 				break;
 		}	
 
@@ -534,7 +534,7 @@ public partial class ZalraVikEngine : MonoBehaviour
             openAndroidCamera();
         }
 
-        _running = ZalraVikPlugin.zalravikStartBackgroundCamera(r, data, data.Length, NearPlane, FarPlane);
+        _running = ZalraVikPlugin.zalravikStartBackgroundCamera(cameraConfig, data, data.Length, NearPlane, FarPlane);
 
         if (!_running)
         {
@@ -1286,10 +1286,10 @@ public partial class ZalraVikEngine : MonoBehaviour
     private void structureColor32ForCloud(int w,int h)
     {
 
-        int num = calculateBestRatio(w, h, 240);
+        int ratio = calculateBestRatio(w, h, 240);
 
-        int baoguoCameraTextureWidth = w / num;
-        int baoguoCameraTextureHeight = h / num;
+        int baoguoCameraTextureWidth = w / ratio;
+        int baoguoCameraTextureHeight = h / ratio;
 
 	    _smallCameraTexture = new Texture2D(baoguoCameraTextureWidth, baoguoCameraTextureHeight, TextureFormat.ARGB32, false);
 
