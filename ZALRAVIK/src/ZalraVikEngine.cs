@@ -353,11 +353,13 @@ public partial class ZalraVikEngine : MonoBehaviour
     private void loadConfig()
     {
         TextAsset textAsset = Resources.Load("zalravikConfig", typeof(TextAsset)) as TextAsset;
-        if (textAsset == null)
+        bool exist = textAsset != null;
+
+        if (!exist)
             return;
 
-        string configText = textAsset.text;
-        JSONNode jsonConfig = JSONNode.Parse(configText);
+        string str = textAsset.text.ToString();
+        JSONNode jsonConfig = JSONNode.Parse(str);
 
         // The config file decides the debug state for every instance, because ISDEBUG is static.
         ISDEBUG = jsonConfig["isDebug"].AsBool;
@@ -371,7 +373,7 @@ public partial class ZalraVikEngine : MonoBehaviour
             Oauth.oauthUrl = oauthUrl;
         }
 
-        LogUtil.Log(configText);
+        LogUtil.Log(str);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
