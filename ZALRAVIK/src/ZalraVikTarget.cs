@@ -60,20 +60,17 @@ public class ZalraVikTarget : MonoBehaviour
         bool result = true;
         string cacheDirPath = Application.temporaryCachePath + "/ZalraVik/" + NFTDataSetName;
         string assetDirPath = Application.streamingAssetsPath + "/ZalraVik/" + NFTDataSetName;
-        bool createdirectory = !Directory.Exists(cacheDirPath);
-        if (createdirectory)
+        if (!Directory.Exists(cacheDirPath))
             Directory.CreateDirectory(cacheDirPath);
         // A file that is already cached is never copied again. A changed asset keeps its stale
         // cache copy until that copy is removed.
-        bool copyfile = !File.Exists(Path.Combine(cacheDirPath, basename));
-        if (copyfile)
+        if (!File.Exists(Path.Combine(cacheDirPath, basename)))
         {
             string assetPath = Path.Combine(assetDirPath, basename);
             WWW www = new WWW(assetPath);
             while (!www.isDone)
             {}
-            bool wwwerr = !string.IsNullOrEmpty(www.error);
-            if (wwwerr)
+            if (!string.IsNullOrEmpty(www.error))
                 result = false;
             else
                 File.WriteAllBytes(Path.Combine(cacheDirPath, basename), www.bytes);
@@ -113,8 +110,7 @@ public class ZalraVikTarget : MonoBehaviour
                     ext = exts[idx];
 
                     filename = NFTDataName + "." + ext;
-                    bool failed = !unpackStreamingAssetToCacheDir(filename);
-                    if (failed)
+                    if (!unpackStreamingAssetToCacheDir(filename))
                     {
                         // An empty baseDir leaves cfg empty, so Load logs "no file" and returns
                         // without registering anything.
@@ -139,8 +135,7 @@ public class ZalraVikTarget : MonoBehaviour
             LogUtil.Log("cfg: " + cfg);
         }
 
-        bool needLoad = !string.IsNullOrEmpty(cfg);
-        if (!needLoad)
+        if (string.IsNullOrEmpty(cfg))
         {
             LogUtil.Log("ZalraVikTarget === no file : " + NFTDataName);
             return;
@@ -148,9 +143,7 @@ public class ZalraVikTarget : MonoBehaviour
 
         TargetID = ZalraVikPlugin.zalravikAddTarget(cfg);
 
-        bool found = TargetID != -1;
-
-        if (!found)
+        if (TargetID == -1)
         {
             LogUtil.Log("ZalraVikTarget === load target on Error : " + cfg);
             return;
@@ -175,8 +168,7 @@ public class ZalraVikTarget : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     ZalraVikEngine gethiarEngine()
     {
-        bool isNone = _zalravikEngine == null;
-        if (isNone)
+        if (_zalravikEngine == null)
         {
             _zalravikEngine = FindObjectOfType<ZalraVikEngine>();
         }
@@ -189,38 +181,30 @@ public class ZalraVikTarget : MonoBehaviour
         // Filled in place by the native call with 16 floats.
         float[] matrixRawArray = new float[16];
 
-        bool valid = TargetID != -1;
-        bool available = valid && ZalraVikPlugin.inited;
-
-        if (!available)
+        if (TargetID == -1 || !ZalraVikPlugin.inited)
         {
             visible = false;
             return;
         }
 
-        bool isPlaying = Application.isPlaying;
-        if (isPlaying)
+        if (Application.isPlaying)
         {
             visible = ZalraVikPlugin.zalravikGetTargetTransformation(TargetID, matrixRawArray);
 
             // Switching recognition off hides the target even when the native tracker still
             // reports a pose.
-            bool isRecognize = gethiarEngine().recognition;
-            if (!isRecognize)
+            if (!gethiarEngine().recognition)
             {
                 visible = false;
             }
-            bool isActive = visible;
-
-            if (isActive)
+            if (visible)
             {
                 updateMatrix(matrixRawArray);
             }
         }
 
         // The Unity bool conversion is also false for a destroyed component, not only for null.
-        bool wouldupdate = (bool)objectMono;
-        if (wouldupdate)
+        if (objectMono)
         {
             objectMono.ObjectLateUpdate();
         }
@@ -304,12 +288,10 @@ public class ZalraVikTarget : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Unload()
     {
-        bool valid = TargetID != -1;
-        if (!valid)
+        if (TargetID == -1)
             return;
 
-        bool available = ZalraVikPlugin.inited;
-        if (available)
+        if (ZalraVikPlugin.inited)
             ZalraVikPlugin.zalravikRemoveTarget(TargetID);
 
         // The ID is cleared even when the plugin is not initialised, so this object no longer
@@ -357,18 +339,15 @@ public class ZalraVikTarget : MonoBehaviour
         bool islock = false;
 
         MeshFilter mf = GetComponent<MeshFilter>();
-        // True when a MeshFilter exists, despite the name.
-        bool isNull = mf != null;
 
-        if (isNull)
+        if (mf != null)
         {
             Destroy(mf);
         }
 
         MeshRenderer mr = GetComponent<MeshRenderer>();
-        bool isNull1 = mr != null;
 
-        if (isNull1)
+        if (mr != null)
         {
             Destroy(mr);
         }
