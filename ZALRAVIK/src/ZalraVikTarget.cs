@@ -155,8 +155,8 @@ public class ZalraVikTarget : MonoBehaviour
         NFTScale = currentNFTScale;
 
         // print NFT size
-        int pages, patterns;
-        ZalraVikPlugin.zalravikGetTargetPatternInfo(TargetID, 0, null, out NFTWidth, out NFTHeight, out pages, out patterns);
+        int imageSizeX, imageSizeY;
+        ZalraVikPlugin.zalravikGetTargetPatternInfo(TargetID, 0, null, out NFTWidth, out NFTHeight, out imageSizeX, out imageSizeY);
 
         // Physical size per detection pixel. For example, NFTWidth 0.2 and NFTPixelWidth 400 give
         // 0.0005. An NFTPixelWidth of 0 makes this infinite.
