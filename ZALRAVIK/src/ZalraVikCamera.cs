@@ -77,17 +77,14 @@ public class ZalraVikCamera : MonoBehaviour
     public virtual ZalraVikTarget GetTarget()
     {
         
-        ZalraVikTargetManager m_targetManager = GetARTargetManager();
-        bool flag = m_targetManager == null;
+        ZalraVikTargetManager targetManager = GetARTargetManager();
 
-        if (flag)
+        if (targetManager == null)
         {
             return null;
         }
 
-        ZalraVikTarget target = m_targetManager.GetVisibleTarget();
-
-        return target;
+        return targetManager.GetVisibleTarget();
     }
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
