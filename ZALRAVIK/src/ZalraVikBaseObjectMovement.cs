@@ -1,5 +1,3 @@
-using UnityEngine;
-
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -95,8 +93,7 @@ public class ZalraVikBaseObjectMovement : MonoBehaviour
         }
         if (hasPov())
         {
-            bool isSelfPov = isPov(this);
-            if(isSelfPov)
+            if(isPov(this))
             {
                 // The POV's inverse pose becomes the shared static transition that other objects
                 // use. They apply whatever value the POV last stored, which can be from the
