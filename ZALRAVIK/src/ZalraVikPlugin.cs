@@ -86,21 +86,20 @@ public static class ZalraVikPlugin {
         // 128 characters is the buffer size native code may write into; Capacity is passed so it
         // knows that limit.
         System.Text.StringBuilder sb = new System.Text.StringBuilder(128);
-        bool b;
+        bool result;
         if (Application.platform != RuntimePlatform.IPhonePlayer)
         {
-            b = NativePluginAW.zalravikGetAlgorithmVersion(sb, sb.Capacity);
+            result = NativePluginAW.zalravikGetAlgorithmVersion(sb, sb.Capacity);
         }
         else
         {
-            b = NativePluginIM.zalravikGetAlgorithmVersion(sb, sb.Capacity);
+            result = NativePluginIM.zalravikGetAlgorithmVersion(sb, sb.Capacity);
         }
         // On a false return the buffer contents are not used and "unknown" is returned instead, so
         // callers always get a non-null string.
-        if (b)
+        if (result)
         {
-            string ver = sb.ToString();
-            return ver;
+            return sb.ToString();
         }
         else
         {
@@ -300,8 +299,7 @@ public static class ZalraVikPlugin {
     public static int zalravikUpdateSmallFrame32_iOS(int max_short_edge, [In, Out] byte[] smallBuffer, out int bufferSize) {
         // The byte array is marshalled directly, and bufferSize reports back how much native code
         // filled.
-        int rets = NativePluginIM.zalravikUpdateSmallFrame32_iOS(max_short_edge, smallBuffer, out bufferSize);
-        return rets;
+        return NativePluginIM.zalravikUpdateSmallFrame32_iOS(max_short_edge, smallBuffer, out bufferSize);
     }
 
     [System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
