@@ -336,8 +336,6 @@ public class ZalraVikTarget : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool RemoveBgImg()
     {
-        bool islock = false;
-
         MeshFilter mf = GetComponent<MeshFilter>();
 
         if (mf != null)
@@ -353,8 +351,6 @@ public class ZalraVikTarget : MonoBehaviour
         }
         
         // Always true.
-        islock = true;
-
-        return islock;
+        return true;
     }
 }
