@@ -6,8 +6,7 @@ class LogUtil
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static void Log(object message, UnityEngine.Object context = null)
 	{
-		bool isDebug = ZalraVikEngine.ISDEBUG;
-		if (false == isDebug)
+		if (!ZalraVikEngine.ISDEBUG)
 		{
 			return;
 		}
@@ -18,8 +17,7 @@ class LogUtil
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static void LogError(object message, UnityEngine.Object context = null)
 	{
-		bool isDebug = ZalraVikEngine.ISDEBUG;
-		if (false == isDebug)
+		if (!ZalraVikEngine.ISDEBUG)
 		{
 			return;
 		}
