@@ -59,8 +59,7 @@ public class ZalraVikFileUtil
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void deleteFile(String fileName)
     {
-        bool exists = File.Exists(fileName);
-        if (!exists)
+        if (!File.Exists(fileName))
         {
             return;
         }
@@ -76,8 +75,7 @@ public class ZalraVikFileUtil
     {
         // An empty string is returned for any platform not listed below.
         String platformName = "";
-        RuntimePlatform platform = Application.platform;
-        switch (platform)
+        switch (Application.platform)
         {
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.OSXPlayer:
@@ -151,7 +149,7 @@ public class ZalraVikFileUtil
     public static byte[] readByte(string fileName)
     {
         // Returns null when the file is missing and also when reading it fails.
-        var ret = default(byte[]);
+        byte[] ret = null;
         try
         {
             if (File.Exists(fileName))
