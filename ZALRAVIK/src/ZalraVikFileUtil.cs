@@ -32,14 +32,14 @@ public class ZalraVikFileUtil
             return null;
         }
         string line;
-        StringBuilder mStringBuilder = new StringBuilder();
+        StringBuilder builder = new StringBuilder();
         while ((line = sr.ReadLine()) != null)
         {
-            mStringBuilder.Append(line);
+            builder.Append(line);
         }
         sr.Close();
         sr.Dispose();
-        return mStringBuilder.ToString();
+        return builder.ToString();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -168,23 +168,23 @@ public class ZalraVikFileUtil
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string getPrefabName(string path)
     {
-        string os = "";
+        string prefabName = "";
         if (path != null && !"".Equals(path))
         {
-            int lastIndexOf = path.LastIndexOf("/");
+            int slashIndex = path.LastIndexOf("/");
             // A path without a slash, or whose only slash is the first character, gives "".
-            if (lastIndexOf <= 0)
+            if (slashIndex <= 0)
             {
-                return os;
+                return prefabName;
             }
             // A path with no ".prefab" gives -1 here, which makes the length negative and causes
             // Substring to throw. For "a/b/Cube.prefab" the slash is at 3 and ".prefab" at 8,
             // giving "Cube".
-            int lastIndexOf2 = path.LastIndexOf(".prefab");
-            os = path.Substring(lastIndexOf + 1, lastIndexOf2 - (lastIndexOf + 1));
+            int extensionIndex = path.LastIndexOf(".prefab");
+            prefabName = path.Substring(slashIndex + 1, extensionIndex - (slashIndex + 1));
         }
 
-        return os;
+        return prefabName;
     }
 
 
@@ -271,11 +271,11 @@ public class ZalraVikFileUtil
                 }
             }
         }
-        catch (Exception s)
+        catch (Exception e)
         {
             // Any failure to open or read the archive is swallowed, which can leave outFile partly
             // written.
-            s.ToString();
+            e.ToString();
         }
     }
 }
