@@ -18,11 +18,7 @@ public class ZalraVikUtils
 		// Milliseconds since the Unix epoch in UTC, rounded to the nearest whole millisecond by
 		// Convert.ToInt64.
 		TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
-		long ret;
-
-		ret = Convert.ToInt64(ts.TotalMilliseconds);
-
-		return ret;
+		return Convert.ToInt64(ts.TotalMilliseconds);
 	}
 
 	/// <summary>
@@ -99,17 +95,16 @@ public class ZalraVikUtils
 
 		request.OnComplete.Add(delegate(Entry entry){
 			Request request1 = (Request)entry;
-			bool error = request1.error != null;
-			if (!error){	
+			if (request1.error == null){	
 				// Unlike authRequest, the response file is left in place after reading.
 				string text = File.ReadAllText (request1.responseFile);
 				LogUtil.Log ("uploadCrashLog: " + text);
 			}
 			else
-				LogUtil.Log(string.Concat((object) "uploadCrashLog: ", (object) request1.error));
+				LogUtil.Log("uploadCrashLog: " + request1.error);
 		});
 
-		Single<Ripple.Operation.Queue>.instance().Add((Entry) request, false);
+		Single<Ripple.Operation.Queue>.instance().Add(request, false);
 	}
 
 	/// <summary>
@@ -157,13 +152,11 @@ public class ZalraVikUtils
 		if (File.Exists (Path.Combine (directory, fileName))) {
 			node = JSONNode.LoadFromFile(Path.Combine (directory, fileName));
 			array = node ["hiarlist"].AsArray;
-			bool isHave = false;
 			foreach (JSONNode _node in array) {
 				nKey = (string)_node ["key"];
 				// Only the first entry with this key is checked, and an entry without a "key"
 				// field would make this call throw.
-				isHave = nKey.Equals (key);
-				if (isHave) {
+				if (nKey.Equals (key)) {
 					nValue = (string)_node ["value"];
 					// A matching entry with an empty or missing value counts as up to date, so
 					// only a different non-empty value forces a download.
