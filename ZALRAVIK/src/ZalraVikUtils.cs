@@ -242,17 +242,16 @@ public class ZalraVikUtils
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static Texture2D MirPic(Texture2D resource) {
-		Texture2D src = resource;
-		int w = src.width;
-		int h = src.height;
-		Texture2D n = new Texture2D(w,h);
+		int w = resource.width;
+		int h = resource.height;
+		Texture2D mirrored = new Texture2D(w,h);
 		// Column i of the copy takes source column w-i-1, e.g. with w=4 columns 0..3 receive
 		// 3,2,1,0, mirroring left to right.
 		for(int i = 0;i < w; i++){
-			n.SetPixels(i,0,1,h,src.GetPixels(w-i-1,0,1,h));
+			mirrored.SetPixels(i,0,1,h,resource.GetPixels(w-i-1,0,1,h));
 		}
 		// Apply uploads the pixels set on the CPU so the new texture is usable for rendering.
-		n.Apply ();
-		return n;
+		mirrored.Apply ();
+		return mirrored;
 	}
 }
