@@ -27,8 +27,7 @@ public CloudReco(ZalraVikEngine engine){
 public void update(Texture2D cameraColorCloud){
 		// While a request chain is in flight, every call returns at once, so frames are neither
 		// counted nor sent.
-		bool cloudCon=(state!=CLOUD_STATE.STATE_PROCESS);
-		if(!cloudCon){
+		if(state==CLOUD_STATE.STATE_PROCESS){
 			return;
 		}
 		// Throttles uploads: a request fires on the call where count passes MAX_LOCAL_NUM, so at
@@ -173,8 +172,7 @@ private bool getFeatures(){
 				this.reco.state=CLOUD_STATE.STATE_FAILD;
 				return;
 			}
-			bool existPath = Directory.Exists(downloadPath);
-			if (!existPath){
+			if (!Directory.Exists(downloadPath)){
 				Directory.CreateDirectory(downloadPath);
 			}
 			// The response file is copied to a zip and deleted, then unpacked and the zip removed.
@@ -222,8 +220,7 @@ private bool getFeatures(){
 				this.reco.state=CLOUD_STATE.STATE_FAILD;
 				return;
 			}
-			bool existPath = Directory.Exists(path);
-			if (!existPath){
+			if (!Directory.Exists(path)){
 				Directory.CreateDirectory(path);
 			}
 			ZalraVikFileUtil.saveByte(File.ReadAllBytes(request.responseFile),System.IO.Path.Combine(path, this.targetID+".zip"));
@@ -265,8 +262,7 @@ private void downLoadUnityPackage(JSONNode cloud){
 			state=CLOUD_STATE.STATE_SCUESS;
 			return;
 		}
-		bool con=string.IsNullOrEmpty(url);
-		if(con){
+		if(string.IsNullOrEmpty(url)){
 			state=CLOUD_STATE.STATE_FAILD;
 			return;
 		}
@@ -294,8 +290,7 @@ private void downLoadResult(JSONNode cloud){
 		}
 		string url=OauthResult.getKeyUrl();
 		
-		bool con=string.IsNullOrEmpty(url);
-		if(con){
+		if(string.IsNullOrEmpty(url)){
 			state=CLOUD_STATE.STATE_NULL;
 			return;
 		}
@@ -313,8 +308,7 @@ private void downLoadResult(JSONNode cloud){
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private void onRecognizeComplete(Ripple.Operation.Entry entry) { 
 		Ripple.Operation.Request request = (Ripple.Operation.Request) entry;
-		bool flag = request.error != null;
-		if (flag) {
+		if (request.error != null) {
 			LogUtil.Log("cloudReco: "+request.error);
 			state=CLOUD_STATE.STATE_FAILD; 
 			return;
@@ -324,8 +318,7 @@ private void onRecognizeComplete(Ripple.Operation.Entry entry) {
 			state=CLOUD_STATE.STATE_FAILD;
 			return;
 		}
-		var responseMsg = json;
-		JSONNode cloud = JSON.Parse(responseMsg);
+		JSONNode cloud = JSON.Parse(json);
 		string retCode = cloud ["retCode"].ToString();
 		// Only a retCode of "0" means the service recognised a target.
 		if (retCode != null && "0".Equals(retCode)) {
