@@ -89,10 +89,10 @@ public void cloudRequest(Texture2D cameraColorCloud){
 	
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private byte[] getData(Texture2D cameraColorCloud){
-		Color32[] buff = null;
-		byte[] imgRGB = null;
+		Color32[] pixels = null;
+		byte[] image = null;
 		byte[] imgData =null;
-		int datalen = -1;
+		int status = -1;
 		int length = 0;
 		int size;
 		// size is the shorter side of the texture and is what the plugin receives.
@@ -105,16 +105,16 @@ private byte[] getData(Texture2D cameraColorCloud){
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 			imgData = new byte[cameraColorCloud.width * cameraColorCloud.height * 4];
-			datalen = ZalraVikPlugin.zalravikUpdateSmallFrame32_iOS(size, imgData, out length);
+			status = ZalraVikPlugin.zalravikUpdateSmallFrame32_iOS(size, imgData, out length);
 		}
 		else
 		{
-			buff = new Color32[cameraColorCloud.width * cameraColorCloud.height];
-			datalen = ZalraVikPlugin.zalravikUpdateSmallFrame32(size, buff);
+			pixels = new Color32[cameraColorCloud.width * cameraColorCloud.height];
+			status = ZalraVikPlugin.zalravikUpdateSmallFrame32(size, pixels);
 		}
 		
 		// The plugin returns 0 on success. Any other value means no frame is available.
-		if(datalen!=0){
+		if(status!=0){
 			return null;
 		}
 		
@@ -122,20 +122,20 @@ private byte[] getData(Texture2D cameraColorCloud){
 		// bytes are the encoded image.
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			imgRGB = new byte[length];
+			image = new byte[length];
 			for (int i = 0; i < length; i++) { 
-				imgRGB[i] = imgData[i];   
+				image[i] = imgData[i];   
 			}
 		}
 		else
 		{
 			// On other platforms the raw pixels are written into the texture, then mirrored and
 			// encoded as JPEG at quality 80.
-			cameraColorCloud.SetPixels32(buff);
+			cameraColorCloud.SetPixels32(pixels);
 			cameraColorCloud.Apply(false);
-			imgRGB = ZalraVikUtils.MirPic(cameraColorCloud).EncodeToJPG(80);
+			image = ZalraVikUtils.MirPic(cameraColorCloud).EncodeToJPG(80);
 		}
-		return imgRGB;
+		return image;
 	}
 	
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -234,13 +234,13 @@ private bool getFeatures(){
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private void downLoadUnityPackage(JSONNode cloud){
-		UnityPackageDownload a = new UnityPackageDownload();
-		a.reco = this;
+		UnityPackageDownload download = new UnityPackageDownload();
+		download.reco = this;
 		// Only the first recognised instance is used.
 		JSONArray resources = cloud ["instances"].AsArray [0] ["resources"].AsArray;
 		string url="";
-		a.sourceId="";
-		a.targetID = cloud ["instances"].AsArray [0] ["material"] ["target_id"].ToString();
+		download.sourceId="";
+		download.targetID = cloud ["instances"].AsArray [0] ["material"] ["target_id"].ToString();
 		string resource_type;
 		// Takes the first resource whose type matches this platform. If none matches, url and
 		// sourceId stay empty.
@@ -248,16 +248,16 @@ private void downLoadUnityPackage(JSONNode cloud){
 			resource_type=resources[i]["resource_type"].ToString();
 			if(ZalraVikFileUtil.getPlatformName().Equals(resource_type)){
 				url=resources[i]["resource_data"]["content"].ToString();
-				a.sourceId=resources[i]["id"].ToString();
+				download.sourceId=resources[i]["id"].ToString();
 				break;
 			}
 		}
 		// The cache check comes before the url check, so an up-to-date bundle succeeds even when
 		// no url matches this platform.
-		bool isNeedUpdate=ZalraVikUtils.needUpdateU3D(a.targetID, a.sourceId);
+		bool isNeedUpdate=ZalraVikUtils.needUpdateU3D(download.targetID, download.sourceId);
 		if(!isNeedUpdate){
 			if(engine != null){
-				engine.OnCloudSuccess(a.targetID);
+				engine.OnCloudSuccess(download.targetID);
 			}
 			state=CLOUD_STATE.STATE_SCUESS;
 			return;
@@ -273,16 +273,16 @@ private void downLoadUnityPackage(JSONNode cloud){
 		Ripple.Operation.Request request = new Ripple.Operation.Request(url, fields);
 		// Bundles get 300 seconds, against 60 for recognition and target data.
 		request.Timeout=new TimeSpan(0,0,300);
-		request.OnComplete.Add(a.onComplete);
+		request.OnComplete.Add(download.onComplete);
 		request.OnProgress.Add(onDownloadProgress);
 		Ripple.Operation.Single<Ripple.Operation.Queue>.instance ().Add (request, false);
 	}
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private void downLoadResult(JSONNode cloud){
-		ResultDownload a = new ResultDownload();
-		a.reco = this;
-		a.cloud=cloud;
-		a.targetID = a.cloud ["instances"].AsArray [0] ["material"] ["target_id"].ToString();
+		ResultDownload download = new ResultDownload();
+		download.reco = this;
+		download.cloud=cloud;
+		download.targetID = download.cloud ["instances"].AsArray [0] ["material"] ["target_id"].ToString();
 		string token=OauthResult.getToken();
 		if(string.IsNullOrEmpty(token)){
 			state=CLOUD_STATE.STATE_NULL;
@@ -296,12 +296,12 @@ private void downLoadResult(JSONNode cloud){
 		}
 		Hashtable fields = Oauth.getPublicTable();
 		fields.Add("type", "files"); 
-		fields.Add("files", a.targetID);
+		fields.Add("files", download.targetID);
 		fields.Add("retType", "package"); 
 		fields.Add("token", token); 
 		Ripple.Operation.Request request = new Ripple.Operation.Request(url, fields, true, "POST");
 		request.Timeout=new TimeSpan(0,0,60);
-		request.OnComplete.Add(a.onComplete);
+		request.OnComplete.Add(download.onComplete);
 		Ripple.Operation.Single<Ripple.Operation.Queue>.instance ().Add (request, false);
 	}
 	
