@@ -218,7 +218,7 @@ public class ZalraVikFileUtil
         var zipFile = File.Create(zipfilename);
         var zipOutputStream = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(zipFile);
         var entry = new ICSharpCode.SharpZipLib.Zip.ZipEntry(fileName);
-        // The level is set after PutNextEntry. Writes at 205 for this entry use level 6.
+        // The level is set after PutNextEntry. The write below uses level 6.
         zipOutputStream.PutNextEntry(entry);
         zipOutputStream.SetLevel(6);
         zipOutputStream.Write(buffer, 0, buffer.Length);
