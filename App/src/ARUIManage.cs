@@ -90,34 +90,34 @@ public class ARUIManage : MonoBehaviour
 		this.takePhotoButton.GetComponent<Button>().onClick.AddListener(delegate
 		{
 			Debug.Log("拍照");
-			base.StartCoroutine(this.getTexture2d());
+			StartCoroutine(this.getTexture2d());
 		});
 		this.photoAlbumButton.GetComponent<Button>().onClick.AddListener(delegate
 		{
 			Debug.Log("相册");
 			Debug.Log("上传");
 			// Both texts are sent as strings of '0' and '1', eight characters per UTF-8 byte.
-			string text = this.ToBinary("未填写的地址");
-			string text2 = this.ToBinary("未发表心情...");
-			string data = "10001";
-			string text3 = "oppo";
-			Debug.LogError(text2);
+			string address = this.ToBinary("未填写的地址");
+			string mood = this.ToBinary("未发表心情...");
+			string userId = "10001";
+			string equipment = "oppo";
+			Debug.LogError(mood);
 			// destination and filename are assigned only in getTexture2d, so this uploads the latest
 			// photo as saved there (t is compressed by then and cannot be encoded again).
 			byte[] bytes = File.ReadAllBytes(this.destination);
 			// This query string is appended to screenShotURL in UploadPNG.
-			string text4 = string.Concat(new string[]
+			string query = string.Concat(new string[]
 			{
 				"?userShowType=0&userShowAddress=",
-				text,
+				address,
 				"&clientEquipment=",
-				text3,
+				equipment,
 				"&userId=",
-				data,
+				userId,
 				"&userShowDesc=",
-				text2
+				mood
 			});
-			base.StartCoroutine(this.UploadPNG(bytes, this.filename, text4));
+			StartCoroutine(this.UploadPNG(bytes, this.filename, query));
 		});
 		this.photographButton.GetComponent<Button>().onClick.AddListener(delegate
 		{
@@ -189,14 +189,14 @@ public class ARUIManage : MonoBehaviour
 		File.WriteAllBytes(this.destination, bytes);
 	}
 
-	private IEnumerator UploadPNG(byte[] bytes, string fileName, string userDesribe)
+	private IEnumerator UploadPNG(byte[] bytes, string fileName, string query)
 	{
 		// The form carries only frameCount and the PNG part "files". Other fields travel in the
 		// query string.
 		WWWForm form = new WWWForm();
 		form.AddField("frameCount", Time.frameCount.ToString());
 		form.AddBinaryData("files", bytes, fileName, "multipart/form-data");
-		WWW w = new WWW(this.screenShotURL + userDesribe, form);
+		WWW w = new WWW(this.screenShotURL + query, form);
 		yield return w;
 		// A failed upload is logged only and is not retried.
 		if (w.error != null)
@@ -218,10 +218,9 @@ public class ARUIManage : MonoBehaviour
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes(str);
 		StringBuilder stringBuilder = new StringBuilder(bytes.Length * 8);
-		byte[] array = bytes;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < bytes.Length; i++)
 		{
-			byte value = array[i];
+			byte value = bytes[i];
 			stringBuilder.Append(Convert.ToString(value, 2).PadLeft(8, '0'));
 		}
 		return stringBuilder.ToString();
