@@ -17,7 +17,7 @@ public class HLAcount : MonoBehaviour
 	{
 		this.sb.GetComponent<Button>().onClick.AddListener(delegate
 		{
-			HLButtonManage.AccountButton(base.transform);
+			HLButtonManage.AccountButton(transform);
 		});
 	}
 }

@@ -42,11 +42,11 @@ public class HLActivity : MonoBehaviour
 			this.flower.SetActive(false);
 		}
 		// Audio and title use the key "t" + motion, for example "tPStep".
-		HLGameDatas.cur = base.gameObject;
-		base.transform.GetComponent<AudioSource>().clip = HLAudioManage.allAudioClip["t" + HLGameDatas.curAnimatorMotion];
-		base.transform.GetComponent<AudioSource>().Play();
+		HLGameDatas.cur = gameObject;
+		transform.GetComponent<AudioSource>().clip = HLAudioManage.allAudioClip["t" + HLGameDatas.curAnimatorMotion];
+		transform.GetComponent<AudioSource>().Play();
 		this.title.GetComponent<Image>().sprite = HLImageManage.allSprite["t" + HLGameDatas.curAnimatorMotion];
-		base.StartCoroutine(this.wait());
+		StartCoroutine(this.wait());
 	}
 
 	private void OnDisable()
@@ -67,7 +67,7 @@ public class HLActivity : MonoBehaviour
 		// These are raw quaternion components, not Euler angles.
 		this.model.transform.localRotation = new Quaternion(0f, 180f, 0f, 0f);
 		this.model.transform.FindChild(HLGameDatas.curAnimatorMotion).GetComponent<Animator>().Play(HLGameDatas.curAnimatorMotion);
-		base.StartCoroutine(this.RePlayButtonShow());
+		StartCoroutine(this.RePlayButtonShow());
 	}
 
 	/// <summary>

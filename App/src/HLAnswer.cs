@@ -44,13 +44,13 @@ public class HLAnswer : MonoBehaviour
 				this.tf[i] = HLImageManage.allSprite[this.KeyAnswer[num]];
 			}
 		}
-		HLGameDatas.cur = base.gameObject;
+		HLGameDatas.cur = gameObject;
 		// The answer slot is 0 to 2. Since tf has three entries, Grid must have at most three
 		// children.
 		int rightIndex = new System.Random().Next(0, 3);
 		Debug.LogError(HLGameDatas.curAnimatorMotion);
-		base.transform.GetComponent<AudioSource>().clip = HLAudioManage.allAudioClip["a" + HLGameDatas.curAnimatorMotion];
-		base.transform.GetComponent<AudioSource>().Play();
+		transform.GetComponent<AudioSource>().clip = HLAudioManage.allAudioClip["a" + HLGameDatas.curAnimatorMotion];
+		transform.GetComponent<AudioSource>().Play();
 		for (int m = 0; m < this.Grid.transform.childCount; m++)
 		{
 			HLQuestion component = this.Grid.transform.GetChild(m).GetComponent<HLQuestion>();

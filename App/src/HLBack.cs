@@ -7,7 +7,7 @@ public class HLBack : MonoBehaviour
 	{
 		// The click is handed to HLButtonManage.BackButtonClick, and the listener is added once at
 		// Start.
-		base.transform.GetComponent<Button>().onClick.AddListener(delegate
+		transform.GetComponent<Button>().onClick.AddListener(delegate
 		{
 			HLButtonManage.BackButtonClick();
 		});

@@ -15,8 +15,8 @@ public class RayMoving : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		base.transform.Translate(-Vector3.up * Time.deltaTime * this.speed);
-		if (base.transform.position.y <= 0f)
+		transform.Translate(-Vector3.up * Time.deltaTime * this.speed);
+		if (transform.position.y <= 0f)
 		{
 			this.FirstPosition();
 		}
@@ -29,6 +29,6 @@ public class RayMoving : MonoBehaviour
 
 	private void FirstPosition()
 	{
-		base.transform.localPosition = new Vector3(0f, (float)Screen.height, 0f);
+		transform.localPosition = new Vector3(0f, (float)Screen.height, 0f);
 	}
 }
