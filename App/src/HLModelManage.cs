@@ -8,7 +8,7 @@ public class HLModelManage : MonoBehaviour {
 	void Awake()
 	{
 		// Throws if no ZalraVikCamera/camera object exists when this wakes.
-		transform.parent = GameObject.Find("ZalraVikCamera/camera").gameObject.transform;
+		transform.parent = GameObject.Find("ZalraVikCamera/camera").transform;
 		transform.localPosition = new Vector3(0,-0.2f,1);
 		transform.localRotation = new Quaternion (0, 180, 0, 0);
 		transform.localScale = Vector3.one*1.3f;

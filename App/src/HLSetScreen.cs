@@ -5,7 +5,7 @@ public class HLSetScreen : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
 		HLGameDatas.game = gameObject;
-		transform.parent = GameObject.Find ("Canvas").gameObject.transform;
+		transform.parent = GameObject.Find ("Canvas").transform;
 		
 		transform.localScale = Vector3.one;
 		

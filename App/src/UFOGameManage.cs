@@ -17,7 +17,7 @@ public class UFOGameManage : MonoBehaviour {
 	{
 		HLGameDatas.game = this.gameObject;
 		//挂载射击脚本到HiAR摄像机上
-		this.transform.parent = ZalraVikCamera.gameObject.transform;
+		this.transform.parent = ZalraVikCamera.transform;
 		this.transform.localPosition = new Vector3 (0f, -3f, 10f);
 		this.transform.localScale = Vector3.one;
 	}
@@ -61,7 +61,7 @@ public class UFOGameManage : MonoBehaviour {
 			
 			Vector3 rr=UFOGameData.arCamera.transform.GetComponent<Camera>().ViewportToWorldPoint(vv);
 			
-			transform.FindChild("Player/launcher_head").transform.LookAt(rr);
+			transform.FindChild("Player/launcher_head").LookAt(rr);
 				
 		}	
 	}
