@@ -24,8 +24,7 @@ public class BraroTo : MonoBehaviour
 		if(First){
 			Debug.LogError("----------------------第一次执行");
 			First=false;
-			string pm=UnitySendMessageToPhone.GetParameter("unityPlay");
-			StartSelectMode(pm);
+			StartSelectMode(UnitySendMessageToPhone.GetParameter("unityPlay"));
 		}
 	}
 	
