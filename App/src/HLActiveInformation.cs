@@ -16,11 +16,11 @@ public class HLActiveInformation : MonoBehaviour
 
 	public GameObject button;
 
-	private GameObject g;
+	private GameObject flowerParticle;
 
 	private void Start()
 	{
-		this.g = (Resources.Load("JALMENO/FlowerParticle") as GameObject);
+		this.flowerParticle = (Resources.Load("JALMENO/FlowerParticle") as GameObject);
 		// The sprite key is "ac" + Name. A missing key throws KeyNotFoundException.
 		this.button.GetComponent<Image>().sprite = HLImageManage.allSprite["ac" + this.Name];
 		this.showFlower();
@@ -45,11 +45,11 @@ public class HLActiveInformation : MonoBehaviour
 				PlayerPrefs.SetString("bool" + this.Name, "false");
 				HLButtonManage.PlayAudio(HLAudioManage.allAudioClip["GetFlower"]);
 				this.flower.SetActive(true);
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.g);
+				GameObject particle = UnityEngine.Object.Instantiate<GameObject>(this.flowerParticle);
 				// The particle is parented to the flower and placed on it at double scale.
-				gameObject.transform.parent = this.flower.transform;
-				gameObject.transform.position = this.flower.transform.position;
-				gameObject.transform.localScale = Vector3.one * 2f;
+				particle.transform.parent = this.flower.transform;
+				particle.transform.position = this.flower.transform.position;
+				particle.transform.localScale = Vector3.one * 2f;
 			}
 			else
 			{

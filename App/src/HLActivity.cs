@@ -24,11 +24,11 @@ public class HLActivity : MonoBehaviour
 	private void OnEnable()
 	{
 		this.model.transform.localPosition = new Vector3(0f, -0.22f, 1f);
-		string @string = PlayerPrefs.GetString("AnimatorMotion");
-		if (@string != null && @string != string.Empty)
+		string savedMotions = PlayerPrefs.GetString("AnimatorMotion");
+		if (savedMotions != null && savedMotions != string.Empty)
 		{
 			// Contains is a substring test against the whole saved string, not an exact match.
-			if (@string.Contains(HLGameDatas.curAnimatorMotion))
+			if (savedMotions.Contains(HLGameDatas.curAnimatorMotion))
 			{
 				this.flower.SetActive(true);
 			}
@@ -76,9 +76,9 @@ public class HLActivity : MonoBehaviour
 	/// </summary>
 	private float GetAnimatorTime(string name)
 	{
-		Animator component = this.model.transform.FindChild(HLGameDatas.curAnimatorMotion).GetComponent<Animator>();
+		Animator animator = this.model.transform.FindChild(HLGameDatas.curAnimatorMotion).GetComponent<Animator>();
 		float result = 0f;
-		RuntimeAnimatorController runtimeAnimatorController = component.runtimeAnimatorController;
+		RuntimeAnimatorController runtimeAnimatorController = animator.runtimeAnimatorController;
 		for (int i = 0; i < runtimeAnimatorController.animationClips.Length; i++)
 		{
 			if (runtimeAnimatorController.animationClips[i].name == name)

@@ -33,15 +33,15 @@ public class HLAnswer : MonoBehaviour
 		System.Random random = new System.Random();
 		for (int i = 0; i < this.tf.Length; i++)
 		{
-			int num = random.Next(0, 10);
-			if (this.KeyAnswer[num] == HLGameDatas.curAnimatorMotion + "True")
+			int pick = random.Next(0, 10);
+			if (this.KeyAnswer[pick] == HLGameDatas.curAnimatorMotion + "True")
 			{
 				// Decrementing i retries this same slot.
 				i--;
 			}
 			else
 			{
-				this.tf[i] = HLImageManage.allSprite[this.KeyAnswer[num]];
+				this.tf[i] = HLImageManage.allSprite[this.KeyAnswer[pick]];
 			}
 		}
 		HLGameDatas.cur = gameObject;
@@ -53,21 +53,21 @@ public class HLAnswer : MonoBehaviour
 		transform.GetComponent<AudioSource>().Play();
 		for (int m = 0; m < this.Grid.transform.childCount; m++)
 		{
-			HLQuestion component = this.Grid.transform.GetChild(m).GetComponent<HLQuestion>();
+			HLQuestion question = this.Grid.transform.GetChild(m).GetComponent<HLQuestion>();
 			if (m == rightIndex)
 			{
-				component.QA = true;
-				component.trueFalse.GetComponent<Image>().sprite = HLImageManage.allSprite["True"];
-				component.Picture.transform.GetChild(0).GetComponent<Image>().sprite = HLImageManage.allSprite[HLGameDatas.curAnimatorMotion + "True"];
+				question.QA = true;
+				question.trueFalse.GetComponent<Image>().sprite = HLImageManage.allSprite["True"];
+				question.Picture.transform.GetChild(0).GetComponent<Image>().sprite = HLImageManage.allSprite[HLGameDatas.curAnimatorMotion + "True"];
 			}
 			else
 			{
-				component.QA = false;
-				component.trueFalse.GetComponent<Image>().sprite = HLImageManage.allSprite["False"];
+				question.QA = false;
+				question.trueFalse.GetComponent<Image>().sprite = HLImageManage.allSprite["False"];
 				// The tf entry at rightIndex is never shown.
-				component.Picture.transform.GetChild(0).GetComponent<Image>().sprite = this.tf[m];
+				question.Picture.transform.GetChild(0).GetComponent<Image>().sprite = this.tf[m];
 			}
-			component.trueFalse.SetActive(false);
+			question.trueFalse.SetActive(false);
 		}
 	}
 }

@@ -101,9 +101,9 @@ public static void SelectButtonClick(Transform t)
 
 		// Records which motion was picked; AccountButton later saves this name as completed.
 		HLGameDatas.curAnimatorMotion = t.parent.GetComponent<HLActiveInformation> ().Name;
-		Transform g = t.parent.parent.parent.parent;
-		g.GetComponent<HLRelation> ().next.SetActive (true);
-		g.gameObject.SetActive (false);
+		Transform panel = t.parent.parent.parent.parent;
+		panel.GetComponent<HLRelation> ().next.SetActive (true);
+		panel.gameObject.SetActive (false);
 		PlayAudio (HLAudioManage.allAudioClip ["Select"]);
 	//声音
 }

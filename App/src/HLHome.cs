@@ -9,7 +9,7 @@ public class HLHome : MonoBehaviour {
 
     public GameObject back, exit, go, hello, bianshen,hand;//事件按钮，返回退出处理
 	public GameObject tipRotate;
-	bool y = true;
+	bool firstEnable = true;
 
 	void OnEnable()
 	{
@@ -23,8 +23,8 @@ public class HLHome : MonoBehaviour {
 				// about Y.
 				hello.transform.parent.localRotation = new Quaternion(0,180,0,0);
 		
-				// y is per instance, so only this component's first enable runs the greeting.
-				if (y) {
+				// firstEnable is per instance, so only this component's first enable runs the greeting.
+				if (firstEnable) {
 						try {
 			 
 						// The exception is swallowed, so a missing BGM here does not stop the
@@ -35,7 +35,7 @@ public class HLHome : MonoBehaviour {
 						{
 				
 						}
-						y = false;
+						firstEnable = false;
 						hello.gameObject.SetActive (true);
 						tipRotate.SetActive(true);
 						// Timeline: hand hint after 20 s, hidden 3 s later, then 9 s more before
