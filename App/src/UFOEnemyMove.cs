@@ -21,15 +21,15 @@ public class UFOEnemyMove : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         // Next(-14,14) gives x from -14 to 13; the upper bound is excluded.
-        System.Random ss = new System.Random();
+        System.Random random = new System.Random();
         UFOposition = new Vector3[] {
-            new Vector3(ss.Next(-14,14),6,20),
-            new Vector3(ss.Next(-14,14),6,15),
-            new Vector3(ss.Next(-14,14),4,10),
-            new Vector3(ss.Next(-14,14),4,5),
-            new Vector3(ss.Next(-14,14),2,0),
-            new Vector3(ss.Next(-14,14),2,-5),
-            new Vector3(ss.Next(-14,14),0,-10)};
+            new Vector3(random.Next(-14,14),6,20),
+            new Vector3(random.Next(-14,14),6,15),
+            new Vector3(random.Next(-14,14),4,10),
+            new Vector3(random.Next(-14,14),4,5),
+            new Vector3(random.Next(-14,14),2,0),
+            new Vector3(random.Next(-14,14),2,-5),
+            new Vector3(random.Next(-14,14),0,-10)};
 
 		// Starts at the first waypoint; towardPostion is set when Update finds the saucer exactly
 		// on a waypoint.
@@ -91,8 +91,8 @@ public class UFOEnemyMove : MonoBehaviour {
             // Destroy takes effect at frame end, so the following lines still read this position.
             Destroy(this.gameObject);
 
-            GameObject ss = (GameObject)GameObject.Instantiate(particle);
-            ss.transform.position = transform.position;
+            GameObject effect = (GameObject)GameObject.Instantiate(particle);
+            effect.transform.position = transform.position;
 
 	}
 

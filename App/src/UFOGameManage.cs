@@ -57,11 +57,11 @@ public class UFOGameManage : MonoBehaviour {
 			//生成子弹
 			CreatBullent();
 			
-			Vector3 vv=new Vector3(Input.mousePosition.x/Screen.width,Input.mousePosition.y/Screen.height,20);
+			Vector3 viewportPoint=new Vector3(Input.mousePosition.x/Screen.width,Input.mousePosition.y/Screen.height,20);
 			
-			Vector3 rr=UFOGameData.arCamera.transform.GetComponent<Camera>().ViewportToWorldPoint(vv);
+			Vector3 aimPoint=UFOGameData.arCamera.transform.GetComponent<Camera>().ViewportToWorldPoint(viewportPoint);
 			
-			transform.FindChild("Player/launcher_head").LookAt(rr);
+			transform.FindChild("Player/launcher_head").LookAt(aimPoint);
 				
 		}	
 	}
