@@ -102,7 +102,7 @@ public class VideoPlayer : MonoBehaviour
         bvp.CopyVideoFileToPlatform(m_localPath);
 
         InitVideoPlayer();
-        this.scale = base.transform.localScale;
+        this.scale = transform.localScale;
     }
 
     public void OnEnable()
@@ -357,7 +357,7 @@ public class VideoPlayer : MonoBehaviour
         needUpdateTexture = false;
         // The renderer stays hidden until OnVideoTextureReady supplies the first frame.
         GetComponent<Renderer>().enabled = false;
-        int st = bvp.Open(m_videoPath, this.OnVideoTextureReady);
+        bvp.Open(m_videoPath, this.OnVideoTextureReady);
     }
     /// <summary>
     /// Walks up the parents and returns the NFTDataName of the nearest ZalraVikTarget, or null if
@@ -503,7 +503,7 @@ public class VideoPlayer : MonoBehaviour
             else
             {
                 LogUtil.Log("downLoadVideo error: " + finished.error);
-                OnDownLoadVideoFail(finished.error.ToString());
+                OnDownLoadVideoFail(finished.error);
             }
         });
         request.OnProgress.Add((p_entry, p_progress) =>
@@ -612,35 +612,27 @@ public class VideoPlayer : MonoBehaviour
     }
     public int getDuration()
     {
-        int result;
         if (bvp == null)
         {
-            result = 0;
-            return result;
+            return 0;
         }
         if (m_videoState != VideoState.running)
         {
-            result = 0;
-            return result;
+            return 0;
         }
-        result = bvp.getDuration();
-        return result;
+        return bvp.getDuration();
     }
     public int getCurrentPosition()
     {
-        int result;
         if (bvp == null)
         {
-            result = 0;
-            return result;
+            return 0;
         }
         if (m_videoState != VideoState.running)
         {
-            result = 0;
-            return result;
+            return 0;
         }
-        result = bvp.getCurrentPosition();
-        return result;
+        return bvp.getCurrentPosition();
     }
 
     public void seekTo(int msec)
