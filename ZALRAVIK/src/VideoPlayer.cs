@@ -365,23 +365,23 @@ public class VideoPlayer : MonoBehaviour
     /// </summary>
     private string GetCurrentTargetID()
     {
-        string str = null;
+        string targetId = null;
         if (this.gameObject == null)
         {
             return null;
         }
-        Transform transform = base.gameObject.transform.parent;
-        while (transform != null)
+        Transform parent = gameObject.transform.parent;
+        while (parent != null)
         {
-            ZalraVikTarget component = transform.GetComponent<ZalraVikTarget>();
-            if (component != null)
+            ZalraVikTarget target = parent.GetComponent<ZalraVikTarget>();
+            if (target != null)
             {
-                str = component.NFTDataName;
+                targetId = target.NFTDataName;
                 break;
             }
-            transform = transform.parent;
+            parent = parent.parent;
         }
-        return str;
+        return targetId;
     }
 
     private void UpdateLoading()
@@ -393,17 +393,17 @@ public class VideoPlayer : MonoBehaviour
         // The loading image is a strip cut into five frames of 0.2 height each, advanced six times
         // a second and wrapping after five. For example, at Time.time 1.0 the frame is 6 % 5 = 1,
         // giving offset (1, -0.4) with scale (-1, -0.2).
-        int num = (int)(Time.time * 6f);
-        num %= 5;
-        Vector2 vector = new Vector2(-1f, -0.2f);
-        float num2 = 0f;
-        float num3 = num % 5;
-        // num2 is always 0, so the x offset stays 1. The negative x scale mirrors the frame
+        int frame = (int)(Time.time * 6f);
+        frame %= 5;
+        Vector2 frameScale = new Vector2(-1f, -0.2f);
+        float column = 0f;
+        float row = frame % 5;
+        // column is always 0, so the x offset stays 1. The negative x scale mirrors the frame
         // horizontally, and only the y offset steps between frames.
-        Vector2 value = new Vector2(1f - num2 * vector.x, vector.y + num3 * vector.y);
-        this.m_mLoad.SetTextureOffset("_MainTex", value);
-        this.m_mLoad.SetTextureScale("_MainTex", vector);
-        base.GetComponent<Renderer>().material = this.m_mLoad;
+        Vector2 offset = new Vector2(1f - column * frameScale.x, frameScale.y + row * frameScale.y);
+        this.m_mLoad.SetTextureOffset("_MainTex", offset);
+        this.m_mLoad.SetTextureScale("_MainTex", frameScale);
+        GetComponent<Renderer>().material = this.m_mLoad;
     }
     private void HandleDownLoadError()
     {
