@@ -48,8 +48,7 @@ public class VideoControl
         {
             bool res = true;
 
-            bool has = !videoplayerList.Contains(player);
-            if (has)
+            if (!videoplayerList.Contains(player))
             {                
                 // Inserting at the front keeps index 0 as the newest player, which RemovePlayer
                 // repairs.
@@ -71,8 +70,7 @@ public class VideoControl
 
         lock (videoplayerList)
         {
-            bool has = videoplayerList.Contains(player);
-            if (has)
+            if (videoplayerList.Contains(player))
             {
                 // Remembers this player so that AddVideoPlayer can report when the same player is
                 // added back.
