@@ -51,17 +51,11 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int Pause()
     {
-        int num;
         if (this.isMediaPlaying())
         {
             NativeAndroidPlugin.VideoVoidMethod("pause");
-            num = 0;
         }
-        else
-        {
-            num = 0;
-        }
-        return num;
+        return 0;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -125,8 +119,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
         // With step 3, LateUpdate pushes three frames (3, 2, 1) and calls prepared on the fourth.
         if (this.FPS > 0)
         {
-            int fPS = this.FPS;
-            this.FPS = fPS - 1;
+            this.FPS--;
             this.UpdateTexture(m_movieTexture);
         }
         else if (this.needUpdateSize)
@@ -194,25 +187,24 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void CopyVideoFileToPlatform(string path)
     {
-        string str = path;
+        string targetPath = path;
         int videoType = this.GetVideoType(path);
-        if (videoType == 0)
+        if (videoType == (int)VIDEO_PLAYER_TYPE.ANDROID_ASSETS)
         {
-            str = System.IO.Path.Combine(UnityEngine.Application.temporaryCachePath, str);
+            targetPath = System.IO.Path.Combine(UnityEngine.Application.temporaryCachePath, targetPath);
         }
-        string path2 = UnityEngine.Application.streamingAssetsPath;
-        if (!System.IO.File.Exists(str))
+        if (!System.IO.File.Exists(targetPath))
         {
             // Streaming assets on Android sit inside the APK, so they must be read through WWW
             // rather than File.
-            UnityEngine.WWW www = new UnityEngine.WWW(System.IO.Path.Combine(path2, path));
+            UnityEngine.WWW www = new UnityEngine.WWW(System.IO.Path.Combine(UnityEngine.Application.streamingAssetsPath, path));
             // Busy-waits on the calling thread until the download finishes, blocking the frame.
             while (!www.isDone)
             {
             }
             if (string.IsNullOrEmpty(www.error))
             {
-                System.IO.File.WriteAllBytes(str, www.bytes);
+                System.IO.File.WriteAllBytes(targetPath, www.bytes);
             }
             else
             {
