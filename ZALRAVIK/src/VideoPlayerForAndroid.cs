@@ -17,7 +17,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     /// Frame countdown for LateUpdate: -1 means idle, a positive value is how many more frames to
     /// push before the ready callback fires.
     /// </summary>
-    private int FPS;
+    private int frameCountdown;
     private bool needUpdateSize;
 
     public VideoPlayerForAndroid(VideoPlayer item) : base(item)
@@ -26,7 +26,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
         this.prepared = null;
         this.needPlay = false;
         this.isDoOpen = 0;
-        this.FPS = -1;
+        this.frameCountdown = -1;
         this.needUpdateSize = false;
     }
 
@@ -93,7 +93,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
                 this.setLooping(m_loop);
             }
             // Stops LateUpdate from pushing frames until onAndroidPrepared starts the countdown.
-            this.FPS = -1;
+            this.frameCountdown = -1;
             this.prepare();
             this.needPlay = false;
             this.isDoOpen = 0;
@@ -103,7 +103,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
             // Reusing the bound player returns -1 and pushes a single frame, then fires the ready
             // callback.
             this.isDoOpen = -1;
-            this.ResetFPS(1);
+            this.StartFrameCountdown(1);
         }
         // Stored for both branches; LateUpdate calls it, so it must be set before the countdown
         // reaches zero.
@@ -114,12 +114,12 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void LateUpdate()
     {
-        if (this.FPS == -1)
+        if (this.frameCountdown == -1)
             return;
         // With step 3, LateUpdate pushes three frames (3, 2, 1) and calls prepared on the fourth.
-        if (this.FPS > 0)
+        if (this.frameCountdown > 0)
         {
-            this.FPS--;
+            this.frameCountdown--;
             this.UpdateTexture(m_movieTexture);
         }
         else if (this.needUpdateSize)
@@ -130,9 +130,9 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ResetFPS(int step)
+    private void StartFrameCountdown(int step)
     {
-        this.FPS = step;
+        this.frameCountdown = step;
         this.needUpdateSize = true;
     }
 
@@ -221,7 +221,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
         NativeAndroidPlugin.VideoVoidMethod("start");
         NativeAndroidPlugin.VideoVoidMethod("pause");
         this.seekTo(0);
-        this.ResetFPS(3);
+        this.StartFrameCountdown(3);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
