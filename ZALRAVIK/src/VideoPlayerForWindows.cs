@@ -107,8 +107,7 @@ public class VideoPlayerForWindows : BaseVideoPlayer
                 // different owner and reopens.
                 player.CurrentID = m_videoPlayerId;
                 m_resource = resource;
-                string fileName = resource;
-                player.Open(fileName);
+                player.Open(resource);
                 player.Loop(m_loop);
                 player.GetDimension(ref m_videoWidth, ref m_videoHeight);
                 if ((m_videoWidth > 0) && (m_videoHeight > 0))

@@ -213,7 +213,6 @@ public class VideoPlayerForiOS : BaseVideoPlayer
     public override int UpdateTexture(Texture2D texture)
     {
         GCHandle handle;
-        int errCode = 0;
         // The buffer is pinned so the native side can write the frame into it without the GC
         // moving it; it is freed before Apply, after the bytes have been copied into the texture.
         handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
@@ -221,7 +220,7 @@ public class VideoPlayerForiOS : BaseVideoPlayer
         texture.LoadRawTextureData(buffer);
         handle.Free();
         texture.Apply();
-        return errCode;
+        return 0;
     }
 
     public override void seekTo(int msec)
