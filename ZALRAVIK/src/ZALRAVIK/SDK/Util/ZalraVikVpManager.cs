@@ -188,16 +188,13 @@ namespace ZALRAVIK.SDK.Util
         {
             lock (syncRoot)
             {
-                bool bContains = dsVideoPlayerList.Contains(id);
-
-                if(bContains)
+                if(dsVideoPlayerList.Contains(id))
                 {
                     dsVideoPlayerList.Remove(id);
                 }
                 // Evaluated even when the id was not found, so releasing with an empty list also
                 // drops the shared player.
-                bool bClear = dsVideoPlayerList.Count <= 0;
-                if (bClear)
+                if (dsVideoPlayerList.Count <= 0)
                 {
                     ReleaseSingleDSVideoPlayer();
                 }
