@@ -105,10 +105,10 @@ namespace ZALRAVIK.SDK.Util
                     if (item.EndsWith(".xml"))
                     {
                         string directory = Path.GetDirectoryName(item);
-                        string otherdir = Path.Combine(directory, Path.GetFileNameWithoutExtension(item));
+                        string setFolder = Path.Combine(directory, Path.GetFileNameWithoutExtension(item));
                         // An XML file only counts as a data set when a folder with its base name
                         // sits beside it, e.g. "books.xml" needs "books/".
-                        if (Directory.Exists(otherdir))
+                        if (Directory.Exists(setFolder))
                             ret.Add(item);
                     }
                 }
@@ -145,15 +145,15 @@ namespace ZALRAVIK.SDK.Util
 
             XmlNodeList xmlNodeList = root.ChildNodes;
 
-            string otherdir = Path.GetDirectoryName(filePath);
-            string originalNameOfAnotherExtensionName = Path.Combine(otherdir, Path.GetFileNameWithoutExtension(filePath));
+            string directory = Path.GetDirectoryName(filePath);
+            string setFolder = Path.Combine(directory, Path.GetFileNameWithoutExtension(filePath));
 
             foreach (XmlNode xmlNode in xmlNodeList)
             {
                 if (!xmlNode.Name.Equals("KeyItem"))
                     continue;
                 
-                string tempPath = Path.Combine(originalNameOfAnotherExtensionName, xmlNode.Attributes["name"].Value);
+                string tempPath = Path.Combine(setFolder, xmlNode.Attributes["name"].Value);
                 // A KeyItem is kept only when "<set folder>/<name>.db" exists, e.g. name "cover"
                 // needs "books/cover.db".
                 tempPath += ".db";
