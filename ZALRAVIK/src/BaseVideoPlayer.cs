@@ -124,7 +124,7 @@ public abstract class BaseVideoPlayer
 	}
 
 	[MethodImplAttribute(MethodImplOptions.NoInlining)]
-	virtual public void onAndroidPrepared(string str)
+	virtual public void onAndroidPrepared(string msg)
 	{
 	}
 
@@ -135,12 +135,12 @@ public abstract class BaseVideoPlayer
 	}
 
 	[MethodImplAttribute(MethodImplOptions.NoInlining)]
-	virtual public void onAndoridCompletion(string str)
+	virtual public void onAndoridCompletion(string msg)
 	{
 	}
 
 	[MethodImplAttribute(MethodImplOptions.NoInlining)]
-	virtual public void onAndoridSeekComplete(string str)
+	virtual public void onAndoridSeekComplete(string msg)
 	{
 	}
 }

@@ -518,24 +518,24 @@ public class VideoPlayer : MonoBehaviour
     /// These receive callbacks from the Android media player by method name, so the names must not
     /// change.
     /// </summary>
-    private void onMediaPlayerPrepared(string str)
+    private void onMediaPlayerPrepared(string msg)
     {
-        bvp.onAndroidPrepared(str);
+        bvp.onAndroidPrepared(msg);
     }
 
-    private void onMediaPlayerError(string str)
+    private void onMediaPlayerError(string msg)
     {
-        bvp.onAndroidError(str);
+        bvp.onAndroidError(msg);
     }
 
-    private void onMediaPlayerCompletion(string str)
+    private void onMediaPlayerCompletion(string msg)
     {
-        bvp.onAndoridCompletion(str);
+        bvp.onAndoridCompletion(msg);
     }
 
-    private void onMediaPlayerSeekComplete(string str)
+    private void onMediaPlayerSeekComplete(string msg)
     {
-        bvp.onAndoridSeekComplete(str);
+        bvp.onAndoridSeekComplete(msg);
     }
 
     /// <summary>

@@ -214,7 +214,7 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void onAndroidPrepared(string str)
+    public override void onAndroidPrepared(string msg)
     {
         // Start then pause makes the first frame decode so a still image shows at position 0
         // before playback.
@@ -231,12 +231,12 @@ public class VideoPlayerForAndroid : BaseVideoPlayer
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void onAndoridCompletion(string str)
+    public override void onAndoridCompletion(string msg)
     {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void onAndoridSeekComplete(string str)
+    public override void onAndoridSeekComplete(string msg)
     {
     }
 }
