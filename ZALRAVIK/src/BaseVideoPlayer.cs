@@ -12,14 +12,14 @@ public abstract class BaseVideoPlayer
 	protected Texture2D m_movieTexture;
 	protected bool m_loop = false;
 	/// <summary>
-	/// Named m_gameObject but typed as VideoPlayer.
+	/// The VideoPlayer component this backend plays for.
 	/// </summary>
-	protected VideoPlayer m_gameObject;
+	protected VideoPlayer m_videoPlayer;
 
 	[MethodImplAttribute(MethodImplOptions.NoInlining)]
 	protected BaseVideoPlayer(VideoPlayer item)
 	{
-		m_gameObject = item;
+		m_videoPlayer = item;
 	}
 
 	abstract public int Play();

@@ -177,7 +177,7 @@ public class VideoPlayerForMac : BaseVideoPlayer
 		ready (texture);
 		// Loads the first frame so the texture is not shown empty.
 		UpdateTexture (texture);
-		m_gameObject.PlayMaterial.SetFloat ("_FlipX", 1f);
+		m_videoPlayer.PlayMaterial.SetFloat ("_FlipX", 1f);
 	}
 	private bool progressing;
 
@@ -212,9 +212,9 @@ public class VideoPlayerForMac : BaseVideoPlayer
 		} else {
 			ready (texture);
 			// Hides the object for 0.25 seconds when an existing texture is reused.
-			m_gameObject.GetComponent<Renderer> ().enabled = false;
-			m_gameObject.StartCoroutine ( waitFor(0.25f, () => {
-				m_gameObject.GetComponent<Renderer> ().enabled = true;
+			m_videoPlayer.GetComponent<Renderer> ().enabled = false;
+			m_videoPlayer.StartCoroutine ( waitFor(0.25f, () => {
+				m_videoPlayer.GetComponent<Renderer> ().enabled = true;
 			}));
 		}
 

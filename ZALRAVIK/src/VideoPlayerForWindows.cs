@@ -136,8 +136,8 @@ public class VideoPlayerForWindows : BaseVideoPlayer
                     prepareTexture(m_movieTexture);
                     // Scale -1 with offset 1 flips both axes, so u maps to 1-u and v to 1-v,
                     // because decoded frames arrive inverted.
-                    m_gameObject.PlayMaterial.SetTextureScale("_MainTex", new Vector2(-1f, -1f));
-                    m_gameObject.PlayMaterial.SetTextureOffset("_MainTex", new Vector2(1f, 1f));
+                    m_videoPlayer.PlayMaterial.SetTextureScale("_MainTex", new Vector2(-1f, -1f));
+                    m_videoPlayer.PlayMaterial.SetTextureOffset("_MainTex", new Vector2(1f, 1f));
                     num = 0;
                 }
                 else

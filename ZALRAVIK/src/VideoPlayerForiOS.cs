@@ -129,7 +129,7 @@ public class VideoPlayerForiOS : BaseVideoPlayer
         callback = null;
         ready(texture);
         UpdateTexture(texture);
-        m_gameObject.PlayMaterial.SetFloat("_FlipX", 1);
+        m_videoPlayer.PlayMaterial.SetFloat("_FlipX", 1);
     }
 
     IEnumerator waitFor(float sec, Action action)
@@ -194,8 +194,8 @@ public class VideoPlayerForiOS : BaseVideoPlayer
             ready(texture);
             // The renderer is hidden for a quarter second so any stale frame is not shown while
             // the reused texture refreshes.
-            m_gameObject.GetComponent<Renderer>().enabled = false;
-            m_gameObject.StartCoroutine(waitFor(0.25f, () => m_gameObject.GetComponent<Renderer>().enabled = true));
+            m_videoPlayer.GetComponent<Renderer>().enabled = false;
+            m_videoPlayer.StartCoroutine(waitFor(0.25f, () => m_videoPlayer.GetComponent<Renderer>().enabled = true));
         }
         return 1;
     }
