@@ -65,7 +65,7 @@ public static void EnterButtonClick(Transform t)
 		HLGameDatas.BGM.GetComponent<HLBGM> ().PlayGameBGM ();
 
 }
-public static void GameFish()
+public static void GameFinish()
 {
 
 

@@ -42,7 +42,7 @@ public class HLQuestion : MonoBehaviour {
 		if (QA) {
 			account.SetActive(true);
 
-			HLButtonManage.GameFish();
+			HLButtonManage.GameFinish();
 			account.transform.FindChild("Success").gameObject.SetActive(true);
 
 		} else {

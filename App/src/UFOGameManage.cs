@@ -174,10 +174,10 @@ public class UFOGameManage : MonoBehaviour {
 	//开始下一关
 	public void NextLevel()
 	{
-		StartCoroutine (NL ());
+		StartCoroutine (GoToNextLevel ());
 	}
 
-	public IEnumerator NL()
+	public IEnumerator GoToNextLevel()
 	{
 		UFOGameData.level++;
 		UFOGameData.score = 0;
