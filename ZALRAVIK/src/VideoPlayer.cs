@@ -411,8 +411,8 @@ public class VideoPlayer : MonoBehaviour
             return;
         if (m_tError == null)
             return;
-        int m_tErrorWidth = m_tError.width;
-        int m_tErrorHeight = m_tError.height;
+        int errorWidth = m_tError.width;
+        int errorHeight = m_tError.height;
 
         // The error image is fitted to the smaller of the x and z scales, and the other axis is
         // rebuilt from the image's aspect ratio. For example, scale (2, 1, 1) with a 200x100 image
@@ -436,7 +436,7 @@ public class VideoPlayer : MonoBehaviour
         }
         else
         {
-            newX = minScale * m_tErrorWidth / m_tErrorHeight;
+            newX = minScale * errorWidth / errorHeight;
         }
         float newZ;
         if (minScale == tempScaleZ)
@@ -445,7 +445,7 @@ public class VideoPlayer : MonoBehaviour
         }
         else
         {
-            newZ = minScale * m_tErrorHeight / m_tErrorWidth;
+            newZ = minScale * errorHeight / errorWidth;
         }
         // The y scale is set to 0. The scale saved in Awake is restored from OnDisable and
         // FixPlayer.

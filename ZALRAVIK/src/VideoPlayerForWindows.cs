@@ -37,7 +37,7 @@ public class VideoPlayerForWindows : BaseVideoPlayer
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int Play()
     {
-        int num;
+        int result;
         if (player != null)
         {
             // A finished non-looping clip (position equals duration) is stopped first so Play
@@ -45,62 +45,62 @@ public class VideoPlayerForWindows : BaseVideoPlayer
             if (!m_loop && (getCurrentPosition() == getDuration()))
                 player.Stop();
             player.Play();
-            num = 0;
+            result = 0;
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int Stop()
     {
-        int num;
+        int result;
         if (player != null)
         {
             player.Stop();
-            num = 0;
+            result = 0;
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int Pause()
     {
-        int num;
+        int result;
         if (player != null)
         {
             player.Pause();
-            num = 0;
+            result = 0;
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int Open(string resource, Action<Texture2D> prepareTexture)
     {
-        int num;
+        int result;
         // When this instance already owns the player with the same clip, the existing texture is
         // handed back and 1 is returned without reopening.
         if (player != null && player.CurrentID == m_videoPlayerId && resource == m_resource)
         {
             prepareTexture(m_movieTexture);
-            num = 1;
+            result = 1;
         }
         else
         {
             if (player == null)
-                num = 1;
+                result = 1;
             else
             {
                 // Claims the shared player before opening, so other instances' Open sees a
@@ -138,23 +138,23 @@ public class VideoPlayerForWindows : BaseVideoPlayer
                     // because decoded frames arrive inverted.
                     m_videoPlayer.PlayMaterial.SetTextureScale("_MainTex", new Vector2(-1f, -1f));
                     m_videoPlayer.PlayMaterial.SetTextureOffset("_MainTex", new Vector2(1f, 1f));
-                    num = 0;
+                    result = 0;
                 }
                 else
                 {
                     // Zero or negative dimensions mean the open failed; 1 is returned and
                     // prepareTexture is never called.
-                    num = 1;
+                    result = 1;
                 }
             }
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int Close()
     {
-        int num;
+        int result;
         if (player != null)
         {
             player.Close();
@@ -165,19 +165,19 @@ public class VideoPlayerForWindows : BaseVideoPlayer
                 UnityEngine.Object.Destroy(m_movieTexture);
             m_movieTexture = null;
             m_frameData = null;
-            num = 0;
+            result = 0;
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int UpdateTexture(Texture2D texture)
     {
-        int num;
+        int result;
         if (player != null)
         {
             // A negative GetFrame result means no new frame, and the texture keeps its last image.
@@ -187,55 +187,55 @@ public class VideoPlayerForWindows : BaseVideoPlayer
                 {
                     m_movieTexture.SetPixels32(m_frameData);
                     m_movieTexture.Apply();
-                    num = 0;
+                    result = 0;
                 }
                 else
                 {
-                    num = 1;
+                    result = 1;
                 }
             }
             else
             {
-                num = 1;
+                result = 1;
             }
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int getDuration()
     {
-        int num;
+        int result;
         if (player != null)
         {
             // Duration and position are compared in Play, so both must use the same unit as
             // SetPosition, which seekTo passes in milliseconds.
-            num = player.GetDuration();
+            result = player.GetDuration();
         }
         else
         {
-            num = 0;
+            result = 0;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override int getCurrentPosition()
     {
-        int num;
+        int result;
         if (player != null)
         {
-            num = player.GetCurrentPosition();
+            result = player.GetCurrentPosition();
         }
         else
         {
-            num = 0;
+            result = 0;
         }
-        return num;
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
