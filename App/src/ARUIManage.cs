@@ -27,7 +27,7 @@ public class ARUIManage : MonoBehaviour
 
 	public GameObject[] UIButton;
 
-	private Texture2D t;
+	private Texture2D photo;
 
 	public GameObject Tools;
 
@@ -103,7 +103,7 @@ public class ARUIManage : MonoBehaviour
 			string equipment = "oppo";
 			Debug.LogError(mood);
 			// destination and filename are assigned only in getTexture2d, so this uploads the latest
-			// photo as saved there (t is compressed by then and cannot be encoded again).
+			// photo as saved there (photo is compressed by then and cannot be encoded again).
 			byte[] bytes = File.ReadAllBytes(this.destination);
 			// This query string is appended to screenShotURL in UploadPNG.
 			string query = string.Concat(new string[]
@@ -136,18 +136,18 @@ public class ARUIManage : MonoBehaviour
 		// The UI is hidden first and the frame is allowed to finish rendering, so the capture has
 		// no buttons.
 		yield return new WaitForEndOfFrame();
-		this.t = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+		this.photo = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		// Reactivating before ReadPixels still leaves them out of the image, because the change
 		// shows only in the next rendered frame.
 		for (int j = 0; j < this.UIButton.Length; j++)
 		{
 			this.UIButton[j].SetActive(true);
 		}
-		this.t.ReadPixels(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), 0, 0, true);
+		this.photo.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0, true);
 		// The PNG is encoded before Compress, so the saved file has the uncompressed pixels.
-		byte[] bytes = this.t.EncodeToPNG();
-		this.t.Compress(true);
-		this.t.Apply();
+		byte[] bytes = this.photo.EncodeToPNG();
+		this.photo.Compress(true);
+		this.photo.Apply();
 		DateTime now = DateTime.Now;
 		// The fields are not zero-padded, so month 1 day 12 and month 11 day 2 both give "112".
 		this.filename = string.Concat(new object[]

@@ -14,7 +14,7 @@ public class BraroTo : MonoBehaviour
 	private string pathName;
 	WWW www;
 	private bool netLoad, localLoad;
-	private string Name;
+	private string fileName;
 
 	void Start ()
 	{
@@ -37,9 +37,9 @@ public class BraroTo : MonoBehaviour
 		} else {
 			// The cache file is named from the last path segment, so packs sharing a file name
 			// share one cache entry.
-			Name = System.IO.Path.GetFileName(param);
-			pathName= Application.persistentDataPath + "/" + Name;
-			Debug.Log("----------------------进入玩一玩：" + param+"文件名："+Name);
+			fileName = System.IO.Path.GetFileName(param);
+			pathName= Application.persistentDataPath + "/" + fileName;
+			Debug.Log("----------------------进入玩一玩：" + param+"文件名："+fileName);
 			if (File.Exists (pathName)) {
 				Debug.Log("本地下载");
 				StartCoroutine (LoadBundleFromLocal (pathName));
@@ -80,7 +80,7 @@ public class BraroTo : MonoBehaviour
 		}      
 		else if (Application.platform == RuntimePlatform.IPhonePlayer) 
 		{
-			path = "file://" + System.IO.Path.Combine (Application.persistentDataPath, Name) ;
+			path = "file://" + System.IO.Path.Combine (Application.persistentDataPath, fileName) ;
 		}
 		localLoad = true;
 		using (www = new WWW (path)) {

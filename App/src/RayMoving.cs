@@ -29,6 +29,6 @@ public class RayMoving : MonoBehaviour
 
 	private void FirstPosition()
 	{
-		transform.localPosition = new Vector3(0f, (float)Screen.height, 0f);
+		transform.localPosition = new Vector3(0f, Screen.height, 0f);
 	}
 }
